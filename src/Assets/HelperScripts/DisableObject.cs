@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DisableObject : MonoBehaviour 
+{
+	public void Disable()
+	{
+		gameObject.SetActive (false);
+	}
+}

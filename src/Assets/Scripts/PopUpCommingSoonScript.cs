@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PopUpCommingSoonScript : MonoBehaviour {
+
+	
+	public void ShowedCommingSoon(){
+		ProfileManager.ShowCommingSoon ();
+	}
+}
