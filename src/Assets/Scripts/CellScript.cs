@@ -108,11 +108,11 @@ public class CellScript : MonoBehaviour {
 	[HideInInspector]
 	public byte volcanoStunned;								// disratled volcano
 	[HideInInspector]
-	public byte envAround;
+	public int envAround;
 	[HideInInspector]
 	public byte activeColor;								// Currently chosen color (initialized as 10)
 	[HideInInspector]
-	public byte bombsAffect;								// If cell is destroyed by a bomb (0 - no, 1 - remove 2 - remove 2 steps)
+	public int bombsAffect;								// If cell is destroyed by a bomb (0 - no, 1 - remove 2 - remove 2 steps)
 	[HideInInspector]
 	public byte bombsNeeded;								// What type of bomb is needed to destroy that cell
 

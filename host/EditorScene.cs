@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Host
+{
+	public static class EditorScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

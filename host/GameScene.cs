@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Host
+{
+	public static class GameScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}

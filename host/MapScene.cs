@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Host
+{
+	public static class MapScene
+	{
+		public static void Build()
+		{
+		}
+	}
+}
