@@ -205,9 +205,15 @@ namespace Host
 			return new PointerEventData { position = g.transform.position, pressPosition = g.transform.position, pointerEnter = g, pointerPress = g };
 		}
 
-		/// <summary>Sends an event to every handler on the first object, up from the target, that has one (as Unity's ExecuteHierarchy).</summary>
+		/// <summary>Sends an event to every handler on the first object, up from the target, that has one (as Unity's
+		/// ExecuteHierarchy); nothing under a CanvasGroup that blocks no raycasts is reached.</summary>
 		static GameObject Send<T>(GameObject target, Action<T> call) where T : class
 		{
+			for (Transform t = target.transform; t != null; t = t.parent)
+			{
+				CanvasGroup g = t.GetComponent<CanvasGroup>();
+				if (g != null && !g.blocksRaycasts) return null;
+			}
 			for (Transform t = target.transform; t != null; t = t.parent)
 			{
 				T[] handlers = t.gameObject.GetComponents<Component>().Where(c => c is T && (!(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled)).Cast<T>().ToArray();

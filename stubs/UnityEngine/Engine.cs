@@ -483,6 +483,12 @@ namespace UnityEngine
 				foreach (object e in (IList)v) l.Add(CopyValue(e, map));
 				return l;
 			}
+			if (v is IDictionary)
+			{
+				IDictionary d = (IDictionary)Activator.CreateInstance(t);
+				foreach (DictionaryEntry e in (IDictionary)v) d[e.Key] = CopyValue(e.Value, map);
+				return d;
+			}
 			if (v is Events.UnityEventBase) return ((Events.UnityEventBase)v).CloneFor(map);
 			if (t.IsValueType) return v;
 			if (t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

@@ -156,7 +156,15 @@ namespace UnityEngine.UI
 		public bool interactable = true;
 		public Graphic targetGraphic;
 		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-		public bool IsInteractable() { return interactable && isActiveAndEnabled; }
+		public bool IsInteractable()
+		{
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				CanvasGroup g = t.GetComponent<CanvasGroup>();
+				if (g != null && !g.interactable) return false;
+			}
+			return interactable && isActiveAndEnabled;
+		}
 	}
 
 	public class Button : Selectable, IPointerClickHandler
