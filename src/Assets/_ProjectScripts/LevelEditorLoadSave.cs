@@ -166,7 +166,7 @@ public class LevelEditorLoadSave : MonoBehaviour
             {
                 if (ProfileManager.usedChars[i] > -1)            // ako je nešto čekirano, postaviti lvl
                 {
-                    ProfileManager.characters[ProfileManager.usedChars[i]].charLvl = int.Parse(characterLevels[i].text);                
+                    ProfileManager.characters[ProfileManager.usedChars[i]].charLvl = int.Parse(characterLevels[ProfileManager.usedChars[i]].text);                
                 }
             }
             ProfileManager.SaveCharacters();
