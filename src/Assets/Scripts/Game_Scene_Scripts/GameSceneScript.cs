@@ -1229,7 +1229,7 @@ public class GameSceneScript : MonoBehaviour {
 
         for (int i = 0; i < n; i++)
         {
-            EnvCell izabrano = envCell[UnityEngine.Random.Range(0, n)];
+            EnvCell izabrano = envCell[i];
             gameMatrix[izabrano.x, izabrano.y].PutShrub();
         }
     }
