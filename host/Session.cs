@@ -236,6 +236,7 @@ namespace Host
 			if (!g.activeInHierarchy) throw new ArgumentException(g.name + " is not active");
 			const int steps = 6;
 			PointerEventData e = Pointer(g);
+			Input.MouseDown(e.position);
 			Send<IPointerDownHandler>(g, h => h.OnPointerDown(e));
 			e.dragging = true;
 			e.pointerDrag = g;
@@ -245,9 +246,11 @@ namespace Host
 				Step();
 				e.delta = new Vector2(dx / steps, dy / steps);
 				e.position = e.position + e.delta;
+				Input.MouseMove(e.position);
 				Send<IDragHandler>(g, h => h.OnDrag(e));
 			}
 			Step();
+			Input.MouseUp(e.position);
 			Send<IEndDragHandler>(g, h => h.OnEndDrag(e));
 			Send<IPointerUpHandler>(g, h => h.OnPointerUp(e));
 		}

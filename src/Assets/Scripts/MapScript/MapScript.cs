@@ -459,12 +459,6 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
         yield return null;
         menuMgr.ShowMenu(mapUI);
 
-        if (ProfileManager.levelWon)
-        {
-            LevelWon(ProfileManager.curLevel);
-			ProfileManager.CheckedLevelWon();
-        }
-
         for (int i = 0; i < levels.Length; i++)
         {
             if (levels[i].starsNumber > 0)
@@ -506,6 +500,11 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
             }
         }
 
+        if (ProfileManager.levelWon)
+        {
+            LevelWon(ProfileManager.curLevel);
+			ProfileManager.CheckedLevelWon();
+        }
     }
 
     private IEnumerator FirstTime()
