@@ -76,11 +76,20 @@ namespace Tests
 				Assert.Equal(Level("ed"), Level("ed2"));
 				game.AssertNoErrors();
 
-				game.Run("set LoadSave/LevelName InputField.text ed", "click LoadSave/Run1");
+				game.Run("set LoadSave/LevelName InputField.text ed", "click LoadSave/Run0");
 				Assert.Equal("GameScene", Application.loadedLevelName);
-				Assert.Equal(("ed", 1, true, "LevelEditor"), (ProfileManager.curLevelID, (int)ProfileManager.starsNumber, ProfileManager.bonusEnabled, ProfileManager.previousScene));
+				Assert.Equal(("ed", 0, true, "LevelEditor"), (ProfileManager.curLevelID, (int)ProfileManager.starsNumber, ProfileManager.bonusEnabled, ProfileManager.previousScene));
 				Assert.Equal(5, ProfileManager.usedChars[1]);
 				Assert.Equal(3, ProfileManager.characters[5].charLvl);
+
+				game.Run("wait 4");
+				game.AssertNoErrors();
+				Assert.Equal(1, TestGame.Find("GameSceneCanvas/TopUI/GoalsList").transform.childCount);
+				Assert.Equal("3", TestGame.Find("GoalsList/Goal(Clone)/Left").GetComponent<UnityEngine.UI.Text>().text);
+				game.Run("call \"Main Camera\" GameSceneScript.ExitToMap", "wait 6");
+				Assert.Equal("LevelEditor", Application.loadedLevelName);
+				Assert.Equal("ed", TestGame.Find("LoadSave/LevelName").GetComponent<UnityEngine.UI.InputField>().text);
+				Assert.Equal("2", TestGame.Find("Enemies/EnemyCount").GetComponent<UnityEngine.UI.Text>().text);
 			}
 		}
 
