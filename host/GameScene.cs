@@ -94,6 +94,7 @@ namespace Host
 			Menu wheel = MenuOf("WheelOfFortune", c, "Wheel", g, "ExitToMap");
 			g.winerScreen = MenuOf("WinnerScreen 1", c, "Winner");
 			Btn("Continue", g.winerScreen.transform, menus, "ShowMenu", wheel);
+			Make.Add<PopUpUnlockChar>(Make.UI("UnlockedCharacter", g.winerScreen.transform), u => { u.characterHolder = Make.UI("CharacterHolder", u.transform); u.characterName = Make.Text("CharacterName", u.transform); u.resizeCharacterPrefab = 1; });
 			g.loserScreen = MenuOf("LooserScreen", c, "Looser", g, "ResetGame", "Restart");
 			Btn("ExitToMap", g.loserScreen.transform, g, "ExitToMap");
 

@@ -60,6 +60,7 @@ namespace Tests
 				Assert.Equal(3, PreviewLabs.PlayerPrefs.GetInt("LevelWon"));
 				Assert.Equal(5, PreviewLabs.PlayerPrefs.GetInt("CharUnlock"));
 				Assert.True(ProfileManager.characters[5].charUnlocked);
+				Assert.Equal("Fox", Text("GameSceneCanvas/WinnerScreen 1/UnlockedCharacter/CharacterName"));
 
 				game.Run("click \"GameSceneCanvas/WinnerScreen 1/Continue\"", "click GameSceneCanvas/WheelOfFortune/ExitToMap", "wait 5");
 				Assert.Equal("MapScene", Application.loadedLevelName);
