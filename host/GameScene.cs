@@ -135,14 +135,14 @@ namespace Host
 			Make.Add<PopUpEnergyScript>(g.popUpEnergy.gameObject, p =>
 			{
 				p.curentAP = Make.Text("EnergyNow", p.transform);
-				p.energyFullCost = Make.Text("Cost", Btn("FullEnergy", p.transform, p, "FullEnergy").transform);
+				p.watchVideo = Make.UI("WatchVideo", p.transform);
+				p.energyFullCost = Make.Text("Cost", Btn("FullEnergy", p.watchVideo.transform, p, "FullEnergy").transform);
 				p.energyUpgradeCost = Make.Text("Cost", Btn("UpgradeEnergy", p.transform, p, "UpgradeEnergy").transform);
 				p.menuMgr = menus;
 				p.popUpCoinsMenu = g.popUpCoinsMenu;
 				p.energyGainHolder = p.coinsSpentHolder = p.transform;
 				p.energyGainParticles = Fx("EnergyGain");
 				p.coinsSpentParticles = Fx("CoinsSpent");
-				p.watchVideo = Make.UI("WatchVideo", p.transform);
 			});
 			g.optionsMenu = MenuOf("PauseMenu", c, "Pause", g, "PauseGame", "Resume");
 			Btn("Restart", g.optionsMenu.transform, g, "ResetGame");
@@ -182,6 +182,7 @@ namespace Host
 				b.multiplierImage = Make.Image("Multiplier", b.transform);
 			});
 			g.transitionScreen = Transition();
+			Make.Obj("OpenIABGoogleInappManager").AddComponent<OpenIABGoogleInappManager>();
 
 			GameObject audio = Make.Obj("AudioCenter");
 			AudioCenter center = audio.AddComponent<AudioCenter>();

@@ -22,6 +22,7 @@ namespace Host
 			public List<GameObject> disabledObjects = new List<GameObject>();	// MenuManager.disabledObjects ([9] map bottom, [10] story); hooks append
 			public List<Text> texts = new List<Text>();							// MapScript.allTexts (translated by the Text's name); hooks append
 			public List<string> sounds = new List<string>();					// AudioCenter.sound roles, built after the hooks
+			public Menu popUpEnergy;				// Canvas/PopUpEnergy: the start pop-up's fallback, filled by AddShop
 
 			/// <summary>The AudioCenter index of a sound, added to the map's sounds if new.</summary>
 			public int Sfx(string role)

@@ -15,7 +15,7 @@ public class MapUIScript : MonoBehaviour
 	private int oldMaxAP = -1;
 
 	public Text tokensText;
-	private int oldTokens;
+	private int oldTokens = -1;
 	public Transform energyGainHolder;
 	public GameObject energyGainParticles;
 
