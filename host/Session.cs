@@ -111,18 +111,35 @@ namespace Host
 				print("menu of " + m.name + ": " + (m.CurrentMenu != null ? m.CurrentMenu.name : "none"));
 		}
 
+		/// <summary>An object and its children; on the whole screen, objects with nothing to show are left out and a
+		/// chain of bare objects is written as one path.</summary>
 		void Print(Transform t, int depth, bool all)
 		{
-			if (!all && !t.gameObject.activeSelf) return;
-			string d = Describe(t.gameObject);
-			print(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + d);
-			int shown = 0;
-			List<Transform> children = t.Cast<Transform>().Where(c => all || c.gameObject.activeSelf).ToList();
-			foreach (Transform c in children)
+			string name = t.name, d = Describe(t.gameObject);
+			List<Transform> children = Shown(t, all);
+			while (!all && d == "" && children.Count == 1 && depth > 0)
 			{
-				if (shown++ == 24 && children.Count > 30) { print(new string(' ', depth * 2 + 2) + "... " + (children.Count - 24) + " more"); break; }
-				Print(c, depth + 1, all);
+				t = children[0];
+				name += "/" + t.name;
+				d = Describe(t.gameObject);
+				children = Shown(t, all);
 			}
+			print(new string(' ', depth * 2) + name + (t.gameObject.activeSelf ? "" : " (inactive)") + d);
+			for (int i = 0; i < children.Count; i++)
+			{
+				if (i == 160 && children.Count > 170) { print(new string(' ', depth * 2 + 2) + "... " + (children.Count - 160) + " more"); break; }
+				Print(children[i], depth + 1, all);
+			}
+		}
+
+		static List<Transform> Shown(Transform t, bool all)
+		{
+			return t.Cast<Transform>().Where(c => all || (c.gameObject.activeSelf && HasContent(c))).ToList();
+		}
+
+		static bool HasContent(Transform t)
+		{
+			return Describe(t.gameObject) != "" || t.Cast<Transform>().Any(c => c.gameObject.activeSelf && HasContent(c));
 		}
 
 		static string Describe(GameObject g)
@@ -141,7 +158,7 @@ namespace Host
 					if (i.fillAmount < 1) r.Add("fill " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
 					if (!i.enabled) r.Add("hidden");
 				}
-				else if (c is SpriteRenderer && ((SpriteRenderer)c).enabled && ((SpriteRenderer)c).sprite != null) r.Add("sprite " + ((SpriteRenderer)c).sprite.name);
+				else if (c is SpriteRenderer && ((SpriteRenderer)c).enabled && ((SpriteRenderer)c).sprite != null) r.Add("sprite " + ((SpriteRenderer)c).sprite.name + " at " + g.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture) + "," + g.transform.position.y.ToString("0.00", CultureInfo.InvariantCulture));
 				else if (c is Button && !((Button)c).interactable) r.Add("locked");
 				else if (c is Animation && ((Animation)c).Playing != null) r.Add("playing " + ((Animation)c).Playing);
 				else if (c is AudioSource && ((AudioSource)c).isPlaying) r.Add("sound " + ((AudioSource)c).clip.name);
