@@ -151,7 +151,8 @@ namespace Host
 			{
 				p.energyText = Make.Text("EnergyNow", p.transform);
 				p.energyCost = Make.Text("LevelCost", p.transform);
-				p.allTexts = new[] { Make.Text("Energy", p.transform) };
+				Text[] parts = MapScene.OptionsParts(p);
+				p.allTexts = new[] { Make.Text("Energy", p.transform), parts[0], parts[1], parts[2] };
 				p.energyParticlesHolder = p.transform;
 				p.energyGainParticles = Fx("EnergyGain");
 				p.energySpendParticles = Fx("EnergySpend");

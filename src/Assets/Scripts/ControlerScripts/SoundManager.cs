@@ -252,6 +252,7 @@ public class SoundManager : MonoBehaviour
 
 		if(soundSlider==null)
 		{
+			skipAddingListeners=false;
 			GameObject soundHolder = GameObject.Find("SoundHolder");
 			
 			if (soundHolder != null) 
@@ -309,11 +310,13 @@ public class SoundManager : MonoBehaviour
 			if (soundSlider)
 			{
 				soundSlider.onValueChanged.AddListener(SetSoundVolume);
+				soundToggle.onValueChanged.AddListener(delegate(bool off) { if (off == soundOn) SoundToggle(); });
 			}
 			
 			if (musicSlider)
 			{
 				musicSlider.onValueChanged.AddListener(SetMusicVolume);
+				musicToggle.onValueChanged.AddListener(delegate(bool off) { if (off == musicOn) MusicToggle(); });
 			}
 		}
 	}
