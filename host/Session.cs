@@ -161,7 +161,7 @@ namespace Host
 				else if (c is SpriteRenderer && ((SpriteRenderer)c).enabled && ((SpriteRenderer)c).sprite != null) r.Add("sprite " + ((SpriteRenderer)c).sprite.name + " at " + g.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture) + "," + g.transform.position.y.ToString("0.00", CultureInfo.InvariantCulture));
 				else if (c is Button && !((Button)c).interactable) r.Add("locked");
 				else if (c is Animation && ((Animation)c).Playing != null) r.Add("playing " + ((Animation)c).Playing);
-				else if (c is AudioSource && ((AudioSource)c).isPlaying) r.Add("sound " + ((AudioSource)c).clip.name);
+				else if (c is AudioSource && ((AudioSource)c).isPlaying) r.Add("sound " + ((AudioSource)c).clip.name + " volume " + ((AudioSource)c).volume.ToString("0.00", CultureInfo.InvariantCulture));
 			}
 			return r.Count == 0 ? "" : ": " + string.Join(", ", r);
 		}
