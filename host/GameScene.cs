@@ -106,26 +106,16 @@ namespace Host
 			Menu gems = MenuOf("PopUpGems", c, "Diamonds");
 			Make.Add<PopUpGemsMenu>(gems.gameObject, p =>
 			{
-				p.gemsAmount = new Text[6];
-				p.gemsCost = new Text[6];
-				for (int i = 0; i < 6; i++)
-				{
-					Button b = Btn("Gems" + i, p.transform, p, "AddGems", i);
-					p.gemsAmount[i] = Make.Text("Amount", b.transform);
-					p.gemsCost[i] = Make.Text("Price", b.transform);
-				}
+				p.gemsAmount = new Text[GlobalVariables.gemsAmounts.Length];
+				p.gemsCost = new Text[p.gemsAmount.Length];
+				Make.Packs(p.transform, p, "Gems", "AddGems", p.gemsAmount, p.gemsCost);
 			});
 			g.popUpCoinsMenu = MenuOf("PopUpCoins", c, "Coins");
 			Make.Add<PopUpCoinsScript>(g.popUpCoinsMenu.gameObject, p =>
 			{
-				p.coinsAmount = new Text[4];
-				p.coinsCost = new Text[4];
-				for (int i = 0; i < 4; i++)
-				{
-					Button b = Btn("Coins" + i, p.transform, p, "AddCoins", i);
-					p.coinsAmount[i] = Make.Text("Amount", b.transform);
-					p.coinsCost[i] = Make.Text("Price", b.transform);
-				}
+				p.coinsAmount = new Text[GlobalVariables.coinsAmounts.Length];
+				p.coinsCost = new Text[p.coinsAmount.Length];
+				Make.Packs(p.transform, p, "Coins", "AddCoins", p.coinsAmount, p.coinsCost);
 				p.currentCoinsText = Make.Text("CoinsNow", p.transform);
 				p.coinsGainPlaceHolder = p.transform;
 				p.coinsGainParticles = Fx("CoinsGain");

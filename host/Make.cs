@@ -57,6 +57,17 @@ namespace Host
 			return b;
 		}
 
+		/// <summary>A shop pop-up's pack buttons: button i calls method(i) and holds the pack's Amount and Price texts.</summary>
+		public static void Packs(Transform parent, UnityEngine.Object target, string name, string method, Text[] amounts, Text[] prices)
+		{
+			for (int i = 0; i < amounts.Length; i++)
+			{
+				Button b = Button(name + i, parent, target, method, i);
+				amounts[i] = Text("Amount", b.transform);
+				prices[i] = Text("Price", b.transform);
+			}
+		}
+
 		static readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
 
 		/// <summary>A blank placeholder sprite named after its role (a plain square of pixels).</summary>

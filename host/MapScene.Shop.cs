@@ -16,12 +16,7 @@ namespace Host
 			PopUpGemsMenu g = gems.gameObject.AddComponent<PopUpGemsMenu>();
 			g.gemsAmount = new Text[GlobalVariables.gemsAmounts.Length];
 			g.gemsCost = new Text[g.gemsAmount.Length];
-			for (int i = 0; i < g.gemsAmount.Length; i++)
-			{
-				Button b = Make.Button("Gems" + i, gems.transform, g, "AddGems", i);
-				g.gemsAmount[i] = Make.Text("Amount", b.transform);
-				g.gemsCost[i] = Make.Text("Price", b.transform);
-			}
+			Make.Packs(gems.transform, g, "Gems", "AddGems", g.gemsAmount, g.gemsCost);
 			g.addGemsSFX = c.Sfx("AddGems");
 
 			Menu coins = AddMenu(c, "PopUpCoins");
@@ -29,12 +24,7 @@ namespace Host
 			PopUpCoinsScript k = coins.gameObject.AddComponent<PopUpCoinsScript>();
 			k.coinsAmount = new Text[GlobalVariables.coinsAmounts.Length];
 			k.coinsCost = new Text[k.coinsAmount.Length];
-			for (int i = 0; i < k.coinsAmount.Length; i++)
-			{
-				Button b = Make.Button("Coins" + i, coins.transform, k, "AddCoins", i);
-				k.coinsAmount[i] = Make.Text("Amount", b.transform);
-				k.coinsCost[i] = Make.Text("Price", b.transform);
-			}
+			Make.Packs(coins.transform, k, "Coins", "AddCoins", k.coinsAmount, k.coinsCost);
 			k.currentCoinsText = Make.Text("CoinsNow", coins.transform);
 			k.coinsGainPlaceHolder = k.currentCoinsText.transform;
 			k.coinsGainParticles = ParticlesPrefab("CoinsGainParticles");
