@@ -101,9 +101,12 @@ namespace Host
 		static Vector2 LevelPosition(int id)
 		{
 			if (id <= 100) return new Vector2(id % 2 == 0 ? 480 : 240, FirstLevelY + (id - 1) * Spacing);
-			if (id < LevelCount) return new Vector2(620, FirstLevelY + (Mathf.Min(id - 98, 100) - 1) * Spacing);	// a bonus level beside its main level (101 beside 3)
+			if (id < LevelCount) return new Vector2(id < LevelCount - 1 ? 620 : 340, FirstLevelY + (BonusBeside(id) - 1) * Spacing);	// a bonus level beside its main level (101 beside 3)
 			return new Vector2(360, FirstLevelY + 100 * Spacing);
 		}
+
+		/// <summary>The main level that a bonus level sits beside and that enables it (199 on the left of 100).</summary>
+		static int BonusBeside(int id) { return Mathf.Min(id - 98, 100); }
 
 		static MapScript BuildMap(MapContext c)
 		{
@@ -149,11 +152,17 @@ namespace Host
 				l.level = 1 + (id - 1) / 10;
 				map.levels[id - 1] = l;
 			}
-			// normal play: 1..10 in a chain, 10 unlocks the coming-soon level 200, 3 enables the bonus level 101
+			// normal play: 1..100 in a chain, 100 unlocks the coming-soon level 200; the main level beside a bonus level enables it
+			for (int i = 0; i < 100; i++)
+				map.levels[i].activateLevel = new[] { map.levels[i < 99 ? i + 1 : LevelCount - 1] };
+			for (int id = 101; id < LevelCount; id++)
+			{
+				LevelScript main = map.levels[BonusBeside(id) - 1];
+				main.enableBonusForLevel = new List<LevelScript>(main.enableBonusForLevel) { map.levels[id - 1] }.ToArray();
+			}
 			for (int i = 0; i < 10; i++)
 			{
 				LevelScript l = map.levels[i];
-				l.activateLevel = new[] { map.levels[i < 9 ? i + 1 : LevelCount - 1] };
 				GameObject filth = Make.Image("Filth", l.transform, Make.Sprite("Filth")).gameObject;
 				filth.transform.localPosition = new Vector3(-90, 40, 0);
 				GameObject flowers = Make.Image("Flowers", l.transform, Make.Sprite("Flowers"), false).gameObject;
@@ -161,9 +170,9 @@ namespace Host
 				l.filthCleaned = new[] { filth };
 				l.flowerPlanted = new[] { flowers };
 			}
-			map.levels[2].enableBonusForLevel = new[] { map.levels[100] };
-			map.levels[2].characterToUnlock = 5;
-			map.levels[5].characterToUnlock = 10;
+			// the first win of a main level unlocks a character: the fox at 3, the dragon at 6, then one colour after another
+			int[] unlockedAt = { 0, 9, 12, 15, 18, 3, 25, 32, 40, 48, 6, 60, 72, 85, 100 };	// by character
+			for (int ch = 1; ch < unlockedAt.Length; ch++) map.levels[unlockedAt[ch] - 1].characterToUnlock = ch;
 			map.levels[1].helpAfterLevelID = 1;
 			// characters that come to the map: the frog after level 2 (it leaves after 6), the fox after 3, the dragon after 6
 			map.levels[1].activateCharacterOnMap = CharacterSpot("Frog0", map.levels[1], holder.transform);

@@ -30,7 +30,7 @@ namespace Tests
 		[Fact]
 		public void GrowingACharacterInItsPopUpPaysThePriceAndShowsTheNewLevelOnPopUpAndCard()
 		{
-			using (TestGame game = OnTheMap(5, 250))
+			using (TestGame game = OnTheMap(3, 250))
 			{
 				game.Run("click Canvas/MapUI/Characters", "click " + Cards + "Page0/Card0");
 				Assert.Equal("PopUpCharacter", CurrentMenu());
@@ -57,7 +57,7 @@ namespace Tests
 		[Fact]
 		public void GrowIsRefusedBeforeItsLevelWithoutCoinsOrDiamondsAndAtTheMaximum()
 		{
-			using (TestGame game = OnTheMap(4, 1000))
+			using (TestGame game = OnTheMap(2, 1000))
 			{
 				game.Run("click Canvas/MapUI/Characters", "click " + Cards + "Page0/Card0");
 				Assert.True(Active("Canvas/PopUpCharacter/Grow/Locked"));
@@ -66,7 +66,7 @@ namespace Tests
 				Assert.Equal(1, ProfileManager.characters[0].charLvl);
 				game.AssertNoErrors();
 			}
-			using (TestGame game = OnTheMap(5, 50))
+			using (TestGame game = OnTheMap(3, 50))
 			{
 				CharacterClass tiger = ProfileManager.characters[0];
 				game.Run("click Canvas/MapUI/Characters", "click " + Cards + "Page0/Card0");

@@ -87,6 +87,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheHundredthLevelsWinUnlocksTheLastLevelAndEnablesTheBonusLevelsBesideIt()
+		{
+			using (TestGame game = Player(Enumerable.Repeat(3, 99).Append(2).ToArray()))
+			{
+				game.Start("MapScene", 1);
+				ReturnFromWin(game, 99);
+				game.Run("wait 3");
+				Assert.Equal(2, PreviewLabs.PlayerPrefs.GetInt("200"));
+				Assert.Equal(4, PreviewLabs.PlayerPrefs.GetInt("198"));
+				Assert.Equal(4, PreviewLabs.PlayerPrefs.GetInt("199"));
+				game.AssertNoErrors();
+			}
+		}
+
+		[Fact]
 		public void SavedProgressComesBackWithItsFlowersCharactersAndBonusLevelAndNoIntro()
 		{
 			// levels 1..3 won (3 enabled the bonus level 101), 4 unlocked; the frog came after 2, the fox after 3

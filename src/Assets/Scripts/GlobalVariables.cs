@@ -23,7 +23,7 @@ public class GlobalVariables : MonoBehaviour {
 	public static int dailyCoinsReward = 100;
 	public static int dailyCoinsLastReward = 500;		// the fifth day
 	public static int facebookCoinsReward = 500;
-	public static string characterGrowUnlockLevelID = "5";	// characters can grow once this level is unlocked
+	public static string characterGrowUnlockLevelID = "3";	// characters can grow once this level is unlocked
 	public static int energyCostToAddWhenWin = 0;
 
 	public static bool disableBackBtn = false;
