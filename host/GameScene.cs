@@ -241,6 +241,11 @@ namespace Host
 			GameObject p = Make.UI(name, parent, 100, 100, false);
 			Make.Image("Icon", p.transform, Make.Sprite(name));
 			amount = Make.Text("Amount", p.transform);
+			// the prefab's short clip plays as it shows and ends by hiding it
+			p.AddComponent<DisableObject>();
+			Animation a = p.AddComponent<Animation>();
+			a.AddClip("PrizeShow", 1);
+			a.AddEvent("PrizeShow", 1, "Disable");
 			return p;
 		}
 

@@ -95,6 +95,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ASwipePastTheLastPageSpringsBackToItAndTheDotsStillTurnThePages()
+		{
+			using (TestGame game = OnTheMap(2, 0))
+			{
+				ScrollRect pages = TestGame.Find("Canvas/CharactersMenu/Pages").GetComponent<ScrollRect>();
+				game.Run("click Canvas/MapUI/Characters", "click Canvas/CharactersMenu/PageDots/Dot4", "wait 2", "drag Canvas/CharactersMenu/Pages -300 0", "wait 3");
+				Assert.Equal(1, pages.horizontalNormalizedPosition, 2);
+				game.Run("click Canvas/CharactersMenu/PageDots/Dot2", "wait 3");
+				Assert.Equal(0.5, pages.horizontalNormalizedPosition, 2);
+				game.AssertNoErrors();
+			}
+		}
+
+		[Fact]
 		public void UnlockedCardsShowLevelNameAndLookAndOpenThePopUpLockedOnesNeither()
 		{
 			using (TestGame game = OnTheMap(2, 0))

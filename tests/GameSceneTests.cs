@@ -93,6 +93,7 @@ namespace Tests
 				StartLevel(game, "905", () => { ProfileManager.starsNumber = 2; ProfileManager.bonusEnabled = true; });
 				game.Run("touch 2_12 4_12 6_12", "wait 3");
 				Assert.Equal("MoreMovesMenu", Menu);
+				Assert.Equal("No more moves!", Text("Messages/NoMoreMoves"));
 
 				game.Run("click GameSceneCanvas/MoreMovesMenu/No");
 				Assert.Equal("LooserScreen", Menu);
@@ -163,6 +164,23 @@ namespace Tests
 				int[] colours = Enumerable.Range(0, 7).SelectMany(r => Enumerable.Range(1, 7).Select(c => (int)Cell(2 * c, 2 * r).colorID)).ToArray();
 				Assert.Equal(new[] { 16, 12, 12, 9 }, Enumerable.Range(1, 4).Select(k => colours.Count(x => x == k)).ToArray());
 				Assert.Equal("TopUI", Menu);
+				game.AssertNoErrors();
+			}
+		}
+
+		[Fact]
+		public void APrizeShowsTheChainsCoinsThenHidesSoARestartedLevelsFirstGemShowsItsOwn()
+		{
+			using (TestGame game = new TestGame())
+			{
+				StartLevel(game, "908");
+				game.Run("touch 10_12 12_12 14_10");
+				Assert.True(TestGame.Find("CoinPrize").activeSelf);
+				Assert.Equal("5", Text("CoinPrize/Amount"));
+				game.Run("wait 2", "click GameSceneCanvas/TopUI/Pause", "click GameSceneCanvas/PauseMenu/Restart", "wait 1", "touch 10_12 12_12 14_10");
+				Assert.Equal("5", Text("CoinPrize/Amount"));
+				game.Run("wait 2");
+				Assert.False(TestGame.Find("CoinPrize").activeSelf);
 				game.AssertNoErrors();
 			}
 		}

@@ -269,9 +269,10 @@ namespace UnityEngine.UI
 		public float decelerationRate = 0.135f, elasticity = 0.1f;
 		public Vector2 velocity;
 
+		RectTransform View { get { return viewport != null ? viewport : (RectTransform)transform; } }
 		float Room(int axis)
 		{
-			RectTransform view = viewport != null ? viewport : (RectTransform)transform;
+			RectTransform view = View;
 			return axis == 0 ? content.rect.width - view.rect.width : content.rect.height - view.rect.height;
 		}
 		public float horizontalNormalizedPosition
@@ -290,13 +291,22 @@ namespace UnityEngine.UI
 			set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
 		}
 		public void StopMovement() { velocity = Vector2.zero; }
-		public void OnBeginDrag(PointerEventData e) { velocity = Vector2.zero; }
+		Vector2 dragStart, dragged;
+		public void OnBeginDrag(PointerEventData e) { velocity = Vector2.zero; dragged = Vector2.zero; if (content != null) dragStart = content.anchoredPosition; }
 		public void OnDrag(PointerEventData e)
 		{
 			if (content == null) return;
-			Vector2 d = new Vector2(horizontal ? e.delta.x : 0, vertical ? e.delta.y : 0);
-			content.anchoredPosition = content.anchoredPosition + d;
-			velocity = d / Time.unscaledDeltaTime;
+			dragged += new Vector2(horizontal ? e.delta.x : 0, vertical ? e.delta.y : 0);
+			Vector2 p = new Vector2(Elastic(dragStart.x + dragged.x, 0), Elastic(dragStart.y + dragged.y, 1));
+			velocity = (p - content.anchoredPosition) / Time.unscaledDeltaTime;
+			content.anchoredPosition = p;
+		}
+		/// <summary>Elastic movement: past an end, the content moves only a rubber-band part of the drag.</summary>
+		float Elastic(float position, int axis)
+		{
+			float size = axis == 0 ? View.rect.width : View.rect.height;
+			float end = Mathf.Clamp(position, -Mathf.Max(Room(axis), 0), 0), over = position - end;
+			return end + (1 - 1 / (Mathf.Abs(over) * 0.55f / size + 1)) * size * Mathf.Sign(over);
 		}
 		public void OnEndDrag(PointerEventData e) { velocity = Vector2.zero; }
 	}
