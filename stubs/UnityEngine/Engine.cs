@@ -126,7 +126,7 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null) { c.OnEngineDisable(); continue; }
-				StopCoroutines(mb, (string)null);
+				StopCoroutines(mb, null);
 				if (mb.onEnableCalled) { mb.onEnableCalled = false; Messages.Invoke(mb, "OnDisable"); }
 			}
 			foreach (Transform child in go.transform.children.ToArray())
@@ -150,20 +150,14 @@ namespace UnityEngine
 
 		static void Advance(Coroutine co)
 		{
-			while (!co.done)
-			{
-				bool more;
-				try { more = co.routine.MoveNext(); }
-				catch (Exception e) { Debug.LogException(e); more = false; }
-				if (!more) { co.done = true; return; }
-				object y = co.routine.Current;
-				co.waitingFor = y;
-				co.stepFrame = frameCount;
-				if (y is WaitForSeconds) co.resumeAt = time + ((WaitForSeconds)y).seconds;
-				else if (y is IEnumerator) co.waitingFor = StartCoroutine(co.owner, (IEnumerator)y, null);
-				if (co.waitingFor is Coroutine && ((Coroutine)co.waitingFor).done) continue;
-				return;
-			}
+			bool more;
+			try { more = co.routine.MoveNext(); }
+			catch (Exception e) { Debug.LogException(e); more = false; }
+			if (!more) { co.done = true; return; }
+			object y = co.routine.Current;
+			co.waitingFor = y;
+			co.stepFrame = frameCount;
+			if (y is WaitForSeconds) co.resumeAt = time + ((WaitForSeconds)y).seconds;
 		}
 
 		static bool Ready(Coroutine co, bool endOfFrame)
@@ -173,9 +167,6 @@ namespace UnityEngine
 			if (endOfFrame) return false;
 			if (y == null) return co.stepFrame < frameCount;
 			if (y is WaitForSeconds) return time >= co.resumeAt - 1e-9;
-			if (y is Coroutine) return ((Coroutine)y).done;
-			if (y is AsyncOperation) return ((AsyncOperation)y).isDone;
-			if (y is CustomYieldInstruction) return !((CustomYieldInstruction)y).keepWaiting;
 			return co.stepFrame < frameCount;
 		}
 
@@ -194,10 +185,6 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in coroutines) if (co.owner == (object)owner && (methodName == null || co.methodName == methodName)) co.done = true;
 		}
-		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine co in coroutines) if (co.owner == (object)owner && co.routine == routine) co.done = true;
-		}
 
 		/// <summary>Runs an action after a delay of scaled time, unless its owner is gone by then.</summary>
 		public static void Schedule(Object owner, float delay, Action action, string name = null)
@@ -210,13 +197,8 @@ namespace UnityEngine
 		}
 		internal static void ScheduleInvoke(MonoBehaviour mb, string method, float delay)
 		{
-			Schedule(mb, delay, () => Messages.Invoke(mb, method), "Invoke:" + method);
+			Schedule(mb, delay, () => Messages.Invoke(mb, method));
 		}
-		internal static void CancelInvoke(MonoBehaviour mb, string method)
-		{
-			timers.RemoveAll(t => ReferenceEquals(t.owner, mb) && t.name != null && t.name.StartsWith("Invoke:") && (method == null || t.name == "Invoke:" + method));
-		}
-		internal static bool IsInvoking(MonoBehaviour mb, string method) { return timers.Any(t => ReferenceEquals(t.owner, mb) && t.name == "Invoke:" + method); }
 
 		static void RunTimers()
 		{
@@ -250,7 +232,7 @@ namespace UnityEngine
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
 			{
-				StopCoroutines(mb, (string)null);
+				StopCoroutines(mb, null);
 				if (mb.onEnableCalled) { mb.onEnableCalled = false; Messages.Invoke(mb, "OnDisable"); }
 				if (mb.awoken) Messages.Invoke(mb, "OnDestroy");
 			}
@@ -263,7 +245,7 @@ namespace UnityEngine
 			foreach (Component c in go.components.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb != null) { StopCoroutines(mb, (string)null); if (mb.awoken) Messages.Invoke(mb, "OnDestroy"); }
+				if (mb != null) { StopCoroutines(mb, null); if (mb.awoken) Messages.Invoke(mb, "OnDestroy"); }
 				c.destroyed = true;
 			}
 			go.destroyed = true;
@@ -373,7 +355,7 @@ namespace UnityEngine
 	/// inside the copied hierarchy are pointed at the copies, others are kept.</summary>
 	static class Cloner
 	{
-		internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
+		internal static Object Instantiate(Object original)
 		{
 			if (ReferenceEquals(original, null) || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? ((Component)original).gameObject;
@@ -387,13 +369,7 @@ namespace UnityEngine
 			clone.transform.parentInternal = null;
 			holdAsleep.transform.children.Clear();
 			holdAsleep.destroyed = true;
-			if (parent != null)
-			{
-				clone.transform.parentInternal = parent;
-				parent.children.Add(clone.transform);
-				if (worldPositionStays) clone.transform.position = src.transform.position;
-			}
-			else clone.transform.position = src.transform.position;
+			clone.transform.position = src.transform.position;
 			if (!Engine.IsAsleep(clone) && clone.activeInHierarchy) Engine.Activate(clone);
 			return map[original];
 		}

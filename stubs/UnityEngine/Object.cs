@@ -16,9 +16,6 @@ namespace UnityEngine
 		public Type type;
 		public RequireComponent(Type type) { this.type = type; }
 	}
-	[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
 	/// <summary>Marks a stand-in field that Instantiate does not copy (engine bookkeeping).</summary>
 	[AttributeUsage(AttributeTargets.Field)] internal class EngineStateAttribute : Attribute { }
 
@@ -30,7 +27,6 @@ namespace UnityEngine
 		[EngineState] internal int id = ++nextId;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destroyed); }
 		public override int GetHashCode() { return id; }
@@ -44,18 +40,8 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
-		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Cloner.Instantiate(original, parent, worldPositionStays); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Cloner.Instantiate(original, null, false);
-			Transform t = o is GameObject ? ((GameObject)o).transform : ((Component)o).transform;
-			t.position = position; t.localRotation = rotation;
-			return o;
-		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false); }
+		public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t)
@@ -63,7 +49,6 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			Engine.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			if (IsNull(obj)) return;
@@ -75,8 +60,6 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjects(type).ToArray(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjects(typeof(T)).Cast<T>().ToArray(); }
 	}
-
-	public enum HideFlags { None = 0 }
 
 	public sealed class GameObject : Object
 	{
@@ -107,8 +90,6 @@ namespace UnityEngine
 				return !destroyed;
 			}
 		}
-		public bool isStatic { get; set; }
-		public GameObject scene { get { return null; } }
 
 		public void SetActive(bool value)
 		{
@@ -119,7 +100,6 @@ namespace UnityEngine
 			if (wasActive == isActive || Engine.IsAsleep(this)) return;
 			if (isActive) Engine.Activate(this); else Engine.Deactivate(this);
 		}
-		[Obsolete] public bool active { get { return activeSelf; } set { SetActive(value); } }
 
 		internal Component AddComponentInternal(Type type, bool wake)
 		{
@@ -177,16 +157,12 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string method) { SendMessage(method, null); }
 		public void SendMessage(string method, object arg)
 		{
 			foreach (Component c in components.ToArray()) if (c is MonoBehaviour && !c.destroyed) Messages.Invoke(c, method, arg, true);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string name) { return Engine.Find(name); }
-		public static GameObject FindWithTag(string tag) { return Engine.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 	}
 
 	public class Component : Object
@@ -198,15 +174,9 @@ namespace UnityEngine
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public void SendMessage(string method) { go.SendMessage(method); }
-		public void SendMessage(string method, object arg) { go.SendMessage(method, arg); }
-		public bool CompareTag(string t) { return go.tag == t; }
 		/// <summary>Engine components' own reaction when their object becomes active or inactive.</summary>
 		internal virtual void OnEngineEnable() { }
 		internal virtual void OnEngineDisable() { }
@@ -248,8 +218,6 @@ namespace UnityEngine
 	{
 		[EngineState] internal bool awoken, started, onEnableCalled;
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -257,15 +225,8 @@ namespace UnityEngine
 			IEnumerator e = (IEnumerator)Messages.Invoke(this, methodName, value, false);
 			return Engine.StartCoroutine(this, e, methodName);
 		}
-		public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, (string)null); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 		public void Invoke(string methodName, float time) { Engine.ScheduleInvoke(this, methodName, time); }
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	/// <summary>Finds and calls a message by name (private ones too), as Unity does.</summary>

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public abstract class CustomYieldInstruction { public abstract bool keepWaiting { get; } }
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -28,44 +27,35 @@ namespace UnityEngine
 		public static float timeScale = 1;
 		public static float deltaTime { get { return Engine.FrameTime * timeScale; } }
 		public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-		public static float time { get { return (float)Engine.time; } }
-		public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
-		public static float realtimeSinceStartup { get { return (float)Engine.unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return (float)Engine.time; } }
-		public static int frameCount { get { return Engine.frameCount; } }
 	}
 
 	public enum KeyCode
 	{
-		None, Backspace, Delete, Tab, Return, Escape, Space,
-		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0, Mouse1
+		Delete, Escape,
+		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5,
+		B, C, D, E, F, G, K, M, N, O, P, Q, V, W, X, Y, Z,
+		UpArrow, DownArrow
 	}
 
 	/// <summary>Input as the host feeds it: a press or release lasts one frame, a held button until released.</summary>
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 		static bool mouseDown, mouseHeld, mouseUp;
 		public static Vector3 mousePosition;
-		public static int touchCount { get { return 0; } }
 
-		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
 		public static bool GetMouseButtonDown(int b) { return b == 0 && mouseDown; }
 		public static bool GetMouseButton(int b) { return b == 0 && mouseHeld; }
 		public static bool GetMouseButtonUp(int b) { return b == 0 && mouseUp; }
-		public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
 
-		public static void PressKey(KeyCode k) { down.Add(k); held.Add(k); }
-		public static void ReleaseKey(KeyCode k) { held.Remove(k); up.Add(k); }
+		public static void PressKey(KeyCode k) { }	// the game reads only releases (GetKeyUp)
+		public static void ReleaseKey(KeyCode k) { up.Add(k); }
 		public static void MouseDown(Vector3 p) { mousePosition = p; mouseDown = mouseHeld = true; }
 		public static void MouseMove(Vector3 p) { mousePosition = p; }
 		public static void MouseUp(Vector3 p) { mousePosition = p; mouseHeld = false; mouseUp = true; }
-		internal static void EndFrame() { down.Clear(); up.Clear(); mouseDown = mouseUp = false; }
-		internal static void Clear() { EndFrame(); held.Clear(); mouseHeld = false; }
+		internal static void EndFrame() { up.Clear(); mouseDown = mouseUp = false; }
+		internal static void Clear() { EndFrame(); mouseHeld = false; }
 	}
 
 	public static class Debug
@@ -75,7 +65,6 @@ namespace UnityEngine
 		/// <summary>Every error and exception logged since the last clear.</summary>
 		public static readonly List<string> errors = new List<string>();
 		public static void Log(object message) { output(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { output("Warning: " + message); }
 		public static void LogError(object message) { errors.Add(message + ""); output("Error: " + message); }
 		public static void LogException(Exception e)
 		{
@@ -84,15 +73,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer, WindowsEditor }
-
 	public static class Application
 	{
 		public static bool quitRequested;
 		public static int targetFrameRate = -1;
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
 
 		/// <summary>The player's data folder: GAME_DATA_PATH when set, else a folder in the user's local data.</summary>
 		public static string persistentDataPath
@@ -105,7 +89,6 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static string dataPath { get { return Path.Combine(Environment.CurrentDirectory, "Assets"); } }
 
 		public static int loadedLevel { get { return Engine.loadedSceneIndex; } }
 		public static string loadedLevelName { get { return Engine.loadedSceneName; } }
@@ -127,7 +110,6 @@ namespace UnityEngine
 		readonly string content;
 		public TextAsset(string text) { content = text; }
 		public string text { get { return content; } }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
 	}
 
 	/// <summary>Resources.Load: what the host registered under a path (prefabs), else a TextAsset read from
@@ -156,7 +138,6 @@ namespace UnityEngine
 			return o != null && type.IsInstanceOfType(o) ? o : null;
 		}
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-		public static void UnloadUnusedAssets() { }
 	}
 
 	public static class Screen
@@ -175,22 +156,17 @@ namespace UnityEngine
 		protected AndroidJavaObject() { throw new Exception("AndroidJavaObject: Java classes are only available on Android"); }
 		public void Call(string method, params object[] args) { }
 		public T Call<T>(string method, params object[] args) { return default(T); }
-		public T Get<T>(string field) { return default(T); }
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject
 	{
 		public AndroidJavaClass(string className) : base() { }
-		public void CallStatic(string method, params object[] args) { }
-		public T CallStatic<T>(string method, params object[] args) { return default(T); }
 		public T GetStatic<T>(string field) { return default(T); }
 	}
 }
 
+// The game imports UnityEngine.SceneManagement but calls nothing in it; a namespace exists only if it holds a type.
 namespace UnityEngine.SceneManagement
 {
-	public static class SceneManager
-	{
-		public static void LoadScene(string name) { Application.LoadLevel(name); }
-	}
+	internal static class NamespaceMarker { }
 }
