@@ -18,11 +18,9 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		[EngineState] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-		[EngineState] readonly List<string> triggersSet = new List<string>();
 		/// <summary>Clip events by what starts the clip: "Param=true", "Param=false", a trigger's name, or "" for the
 		/// entry state (fires when the object becomes active).</summary>
 		public Dictionary<string, List<ClipEvent>> clipEvents = new Dictionary<string, List<ClipEvent>>();
-		public float speed = 1;
 		static readonly Dictionary<int, string> hashes = new Dictionary<int, string>();
 
 		public void AddEvent(string startedBy, float delay, string method, object argument = null)
@@ -41,8 +39,6 @@ namespace UnityEngine
 		static string Name(int hash) { string n; return hashes.TryGetValue(hash, out n) ? n : hash.ToString(); }
 
 		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
-		public bool GetBool(int hash) { return GetBool(Name(hash)); }
-		public void SetBool(int hash, bool value) { SetBool(Name(hash), value); }
 		public void SetBool(string name, bool value)
 		{
 			if (GetBool(name) == value) return;
@@ -52,15 +48,8 @@ namespace UnityEngine
 		public void SetTrigger(int hash) { SetTrigger(Name(hash)); }
 		public void SetTrigger(string name)
 		{
-			triggersSet.Add(name);
 			if (isActiveAndEnabled) Fire(name, name);
 		}
-		public void ResetTrigger(string name) { triggersSet.Remove(name); }
-		public void ResetTrigger(int hash) { ResetTrigger(Name(hash)); }
-		/// <summary>The triggers set since the object was last enabled (for the host's screen).</summary>
-		public IEnumerable<string> Triggers { get { return triggersSet; } }
-		public void Play(string state) { if (isActiveAndEnabled) Fire(state, state); }
-		public void Rebind() { }
 
 		void Fire(string key, string parameter)
 		{
@@ -78,16 +67,9 @@ namespace UnityEngine
 		internal override void OnEngineDisable()
 		{
 			// the controller returns to its entry state and default parameters, as Unity's does on disable
-			bools.Clear(); triggersSet.Clear();
+			bools.Clear();
 			Engine.CancelScheduled(this, null);
 		}
-	}
-
-	public class AnimationState
-	{
-		public string name;
-		public float length, speed = 1, time;
-		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
 	}
 
 	/// <summary>The legacy Animation: a clip plays for the length the host gave it, then stops; its events fire on the way.</summary>
@@ -112,12 +94,7 @@ namespace UnityEngine
 		}
 
 		public bool isPlaying { get { return playing != null && Engine.time < endsAt - 1e-9; } }
-		public bool IsPlaying(string name) { return isPlaying && playing == name; }
 		public string Playing { get { return isPlaying ? playing : null; } }
-		public AnimationState this[string name]
-		{
-			get { float l; return clipLengths.TryGetValue(name, out l) ? new AnimationState { name = name, length = l } : null; }
-		}
 
 		public bool Play() { return Play(clip); }
 		public bool Play(string name)
@@ -137,7 +114,6 @@ namespace UnityEngine
 			return true;
 		}
 		public void Stop() { playing = null; Engine.CancelScheduled(this, "clip"); }
-		public void Stop(string name) { if (playing == name) Stop(); }
 		public void Rewind() { if (playing != null) endsAt = Engine.time + clipLengths[playing]; }
 		public void Rewind(string name) { if (playing == name) Rewind(); }
 		public void Sample() { }
@@ -154,9 +130,7 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		[EngineState] double aliveUntil = -1;
 		[EngineState] bool playingValue;
-		[EngineState] public int emitted;
 
-		public bool isPlaying { get { return playingValue && (loop || Engine.time < aliveUntil); } }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{
@@ -164,9 +138,7 @@ namespace UnityEngine
 			aliveUntil = Engine.time + duration;
 			if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Play(false);
 		}
-		public void Stop() { playingValue = false; }
-		public void Stop(bool withChildren) { Stop(); }
-		public void Emit(int count) { emitted += count; aliveUntil = Math.Max(aliveUntil, Engine.time + duration); }
+		public void Emit(int count) { aliveUntil = Math.Max(aliveUntil, Engine.time + duration); }
 		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool withChildren) { return (playingValue && loop) || Engine.time < aliveUntil; }
 		internal override void OnEngineEnable() { if (playOnAwake) Play(false); }
@@ -194,15 +166,12 @@ namespace UnityEngine
 		[EngineState] bool playingValue;
 
 		public bool isPlaying { get { return playingValue && clip != null && (loop || Engine.unscaledTime < endsAt); } }
-		public float time { get { return 0; } set { } }
 		public void Play()
 		{
 			playingValue = true;
 			endsAt = Engine.unscaledTime + (clip == null ? 0 : clip.length / Math.Max(0.01f, Math.Abs(pitch)));
 		}
 		public void Stop() { playingValue = false; }
-		public void Pause() { playingValue = false; }
-		public void PlayOneShot(AudioClip c) { }
 		internal override void OnEngineEnable() { if (playOnAwake && enabled && clip != null) Play(); }
 		internal override void OnEngineDisable() { Stop(); }
 	}
@@ -210,19 +179,15 @@ namespace UnityEngine
 	/// <summary>The camera: screen points are world points (the host feeds input in world units).</summary>
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
-		public float orthographicSize = 5;
-		public Color backgroundColor;
 		public static Camera main
 		{
 			get
 			{
 				Camera[] all = Object.FindObjectsOfType<Camera>();
-				return all.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? all.FirstOrDefault();
+				return all.FirstOrDefault(c => c.tag == "MainCamera") ?? all.FirstOrDefault();
 			}
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
 	}
 
 	public class Collider2D : Behaviour
@@ -281,8 +246,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		[EngineState] Material instance;
 		public Material sharedMaterial;
 		public Material material
@@ -296,7 +259,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 
 	public class LineRenderer : Renderer
@@ -304,25 +266,17 @@ namespace UnityEngine
 		public Vector3[] positions = new Vector3[0];
 		public float startWidth = 1, endWidth = 1;
 		public Color startColor = Color.white, endColor = Color.white;
-		public bool useWorldSpace = true;
 		public int positionCount { get { return positions.Length; } set { Array.Resize(ref positions, value); } }
 		public void SetVertexCount(int count) { positionCount = count; }
 		public void SetPosition(int index, Vector3 p) { positions[index] = p; }
-		public Vector3 GetPosition(int index) { return positions[index]; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
-
-	public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; protected set; }
 		public virtual int height { get; protected set; }
-		public FilterMode filterMode;
-		public TextureWrapMode wrapMode;
 	}
 
 	/// <summary>A texture with a real pixel array, row by row from the bottom.</summary>
@@ -330,7 +284,6 @@ namespace UnityEngine
 	{
 		Color[] pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public Color[] GetPixels(int x, int y, int w, int h)
 		{
@@ -348,11 +301,7 @@ namespace UnityEngine
 			if (x < 0 || y < 0 || x + w > width || y + h > height) throw new ArgumentException("Texture rectangle is out of bounds");
 			for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) pixels[(y + j) * width + x + i] = colors[j * w + i];
 		}
-		public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-		public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
 	}
 
 	public class Sprite : Object
@@ -371,13 +320,9 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
 	public class Canvas : Behaviour
 	{
 		public Camera worldCamera;
-		public int sortingOrder;
-		public RenderMode renderMode;
 	}
 
 	public class CanvasGroup : Component

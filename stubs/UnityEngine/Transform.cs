@@ -61,13 +61,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
 		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
-		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
-		public Quaternion rotation
-		{
-			get { return parentInternal == null ? localRot : parentInternal.rotation * localRot; }
-			set { localRot = value; }
-		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale
 		{
 			get { return parentInternal == null ? localScaleValue : Vector3.Scale(parentInternal.lossyScale, localScaleValue); }
@@ -83,11 +76,7 @@ namespace UnityEngine
 				localPos = new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
 			}
 		}
-		public void Translate(Vector3 v) { localPos += v; }
-		public void Translate(float x, float y, float z) { localPos += new Vector3(x, y, z); }
 		public void Rotate(float x, float y, float z) { localRot = localRot * Quaternion.Euler(x, y, z); }
-		public void Rotate(Vector3 e) { Rotate(e.x, e.y, e.z); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis * angle); }
 
 		public int GetSiblingIndex() { return parentInternal == null ? 0 : parentInternal.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
@@ -97,10 +86,6 @@ namespace UnityEngine
 			l.Remove(this);
 			l.Insert(Math.Max(0, Math.Min(index, l.Count)), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentInternal) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 
 		/// <summary>A child by name, or a path of names split by '/'; inactive children are found too.</summary>
 		public Transform Find(string path)
@@ -129,14 +114,12 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public enum Axis { Horizontal, Vertical }
-		public enum Edge { Left, Right, Top, Bottom }
 		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchoredPosition { get { return new Vector2(localPos.x, localPos.y); } set { localPos = new Vector3(value.x, value.y, localPos.z); } }
-		public Vector3 anchoredPosition3D { get { return localPos; } set { localPos = value; } }
 		/// <summary>Lower-left corner relative to the anchors: position less pivot share of the size.</summary>
 		public Vector2 offsetMin
 		{
@@ -162,18 +145,6 @@ namespace UnityEngine
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{
 			if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y); else sizeDelta = new Vector2(sizeDelta.x, size);
-		}
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			if (edge == Edge.Left || edge == Edge.Right) SetSizeWithCurrentAnchors(Axis.Horizontal, size); else SetSizeWithCurrentAnchors(Axis.Vertical, size);
-		}
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			Rect r = rect; Vector3 p = position, s = lossyScale;
-			corners[0] = p + new Vector3(r.xMin * s.x, r.yMin * s.y, 0);
-			corners[1] = p + new Vector3(r.xMin * s.x, r.yMax * s.y, 0);
-			corners[2] = p + new Vector3(r.xMax * s.x, r.yMax * s.y, 0);
-			corners[3] = p + new Vector3(r.xMax * s.x, r.yMin * s.y, 0);
 		}
 	}
 }

@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
 	/// <summary>A call wired in the scene: a method by name on a target object, with a fixed argument or the
@@ -30,9 +29,6 @@ namespace UnityEngine.Events
 		{
 			persistentCalls.Add(new PersistentCall { target = target, method = method, argument = argument, hasArgument = true });
 		}
-		public int GetPersistentEventCount() { return persistentCalls.Count; }
-		public IEnumerable<PersistentCall> PersistentCalls { get { return persistentCalls; } }
-		public abstract void RemoveAllListeners();
 
 		protected void InvokePersistent(object dynamicArgument, bool hasDynamic)
 		{
@@ -60,23 +56,13 @@ namespace UnityEngine.Events
 
 	public class UnityEvent : UnityEventBase
 	{
-		readonly List<UnityAction> listeners = new List<UnityAction>();
-		public void AddListener(UnityAction a) { listeners.Add(a); }
-		public void RemoveListener(UnityAction a) { listeners.Remove(a); }
-		public override void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke()
-		{
-			InvokePersistent(null, false);
-			foreach (UnityAction a in listeners.ToArray()) a();
-		}
+		public void Invoke() { InvokePersistent(null, false); }
 	}
 
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> a) { listeners.Add(a); }
-		public void RemoveListener(UnityAction<T0> a) { listeners.Remove(a); }
-		public override void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke(T0 value)
 		{
 			InvokePersistent(value, true);
@@ -121,21 +107,13 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
-		public Material material;
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color = new Color(color.r, color.g, color.b, alpha); }
 	}
 	public class MaskableGraphic : Graphic { }
-
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] string textValue = "";
-		public int fontSize = 14;
-		public TextAnchor alignment;
-		public bool resizeTextForBestFit;
 		public virtual string text { get { return textValue; } set { textValue = value ?? ""; } }
 	}
 
@@ -144,11 +122,8 @@ namespace UnityEngine.UI
 		public enum Type { Simple, Sliced, Tiled, Filled }
 		public Sprite sprite;
 		public Type type;
-		public bool preserveAspect;
 		float fill = 1;
 		public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
-		public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
-		public void SetNativeSize() { }
 	}
 
 	public class Selectable : UIBehaviour
@@ -213,8 +188,6 @@ namespace UnityEngine.UI
 			foreach (Toggle t in Members().ToList()) if (t != on && t.isOn) { t.group = null; t.isOn = false; t.group = this; }
 		}
 		public bool AnyTogglesOn() { return Members().Any(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn); }
-		public void SetAllTogglesOff() { foreach (Toggle t in Members().ToList()) { t.group = null; t.isOn = false; t.group = this; } }
 	}
 
 	public class InputField : Selectable
@@ -224,7 +197,6 @@ namespace UnityEngine.UI
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public Text textComponent;
-		public int characterLimit;
 		[SerializeField] string textValue = "";
 		/// <summary>Typing: the value changes and onValueChanged fires; the host then ends the edit (onEndEdit).</summary>
 		public string text
@@ -245,8 +217,6 @@ namespace UnityEngine.UI
 	{
 		public class ScrollEvent : UnityEvent<float> { }
 		public ScrollEvent onValueChanged = new ScrollEvent();
-		public float size = 0.2f;
-		public int numberOfSteps;
 		[SerializeField] float valueValue;
 		public float value
 		{
