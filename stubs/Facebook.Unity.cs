@@ -16,7 +16,6 @@ namespace Facebook.Unity
 	{
 		string Error { get; }
 		IDictionary<string, object> ResultDictionary { get; }
-		bool Cancelled { get; }
 	}
 
 	public interface ILoginResult : IResult
@@ -66,25 +65,23 @@ namespace Facebook.Unity
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			if (callback != null)
-				callback(new Result("Facebook sign-in is not available", true));
+				callback(new Result("Facebook sign-in is not available"));
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData)
 		{
 			if (callback != null)
-				callback(new Result("Facebook Graph API is not available (" + method + " " + query + ")", false));
+				callback(new Result("Facebook Graph API is not available (" + method + " " + query + ")"));
 		}
 
 		class Result : ILoginResult, IGraphResult
 		{
 			public string Error { get; private set; }
 			public IDictionary<string, object> ResultDictionary { get; private set; }
-			public bool Cancelled { get; private set; }
 
-			public Result(string error, bool cancelled)
+			public Result(string error)
 			{
 				Error = error;
-				Cancelled = cancelled;
 				ResultDictionary = new Dictionary<string, object>();
 			}
 		}

@@ -15,35 +15,25 @@ namespace PreviewLabs
 	{
 		const string FileName = "PlayerPrefs.txt";
 
-		static readonly object gate = new object();
 		static Dictionary<string, object> values = new Dictionary<string, object>();
 		static string loadedFrom; // the folder the values were read from; null before first use
 
 		public static bool HasKey(string key)
 		{
-			lock (gate)
-			{
-				Load();
-				return values.ContainsKey(key);
-			}
+			Load();
+			return values.ContainsKey(key);
 		}
 
 		public static void DeleteKey(string key)
 		{
-			lock (gate)
-			{
-				Load();
-				values.Remove(key);
-			}
+			Load();
+			values.Remove(key);
 		}
 
 		public static void DeleteAll()
 		{
-			lock (gate)
-			{
-				Load();
-				values.Clear();
-			}
+			Load();
+			values.Clear();
 		}
 
 		public static int GetInt(string key)
@@ -91,11 +81,6 @@ namespace PreviewLabs
 			Set(key, value ?? "");
 		}
 
-		public static bool GetBool(string key)
-		{
-			return GetBool(key, false);
-		}
-
 		public static bool GetBool(string key, bool defaultValue)
 		{
 			return Get(key, defaultValue);
@@ -106,48 +91,36 @@ namespace PreviewLabs
 			Set(key, value);
 		}
 
-		// Writes every value to the file (through a temporary file, so a crash leaves the old one whole).
+		// Writes every value to the file.
 		public static void Flush()
 		{
-			lock (gate)
+			Load();
+			string folder = loadedFrom;
+			if (folder.Length > 0)
+				Directory.CreateDirectory(folder);
+			StringBuilder text = new StringBuilder();
+			foreach (KeyValuePair<string, object> pair in values)
 			{
-				Load();
-				string folder = loadedFrom;
-				if (folder.Length > 0)
-					Directory.CreateDirectory(folder);
-				string path = Path.Combine(folder, FileName);
-				StringBuilder text = new StringBuilder();
-				foreach (KeyValuePair<string, object> pair in values)
-				{
-					text.Append(TypeCode(pair.Value)).Append('\t')
-						.Append(Escape(pair.Key)).Append('\t')
-						.Append(Escape(Format(pair.Value))).Append('\n');
-				}
-				string temporary = path + ".tmp";
-				File.WriteAllText(temporary, text.ToString(), new UTF8Encoding(false));
-				File.Move(temporary, path, true);
+				text.Append(TypeCode(pair.Value)).Append('\t')
+					.Append(Escape(pair.Key)).Append('\t')
+					.Append(Escape(Format(pair.Value))).Append('\n');
 			}
+			File.WriteAllText(Path.Combine(folder, FileName), text.ToString(), new UTF8Encoding(false));
 		}
 
 		static T Get<T>(string key, T defaultValue)
 		{
-			lock (gate)
-			{
-				Load();
-				object value;
-				if (values.TryGetValue(key, out value) && value is T)
-					return (T)value;
-				return defaultValue;
-			}
+			Load();
+			object value;
+			if (values.TryGetValue(key, out value) && value is T)
+				return (T)value;
+			return defaultValue;
 		}
 
 		static void Set(string key, object value)
 		{
-			lock (gate)
-			{
-				Load();
-				values[key] = value;
-			}
+			Load();
+			values[key] = value;
 		}
 
 		// Reads the file of the current persistentDataPath, unless the values already come from there.
