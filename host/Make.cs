@@ -26,7 +26,6 @@ namespace Host
 			return g;
 		}
 
-		public static T Add<T>(GameObject g) where T : Component { return g.AddComponent<T>(); }
 		public static T Add<T>(GameObject g, Action<T> set) where T : Component { T c = g.AddComponent<T>(); set(c); return c; }
 
 		public static Text Text(string name, Transform parent, string text = "", bool active = true)

@@ -93,13 +93,6 @@ namespace Host
 			return g;
 		}
 
-		public static string PathOf(Transform t)
-		{
-			string p = t.name;
-			for (Transform q = t.parent; q != null; q = q.parent) p = q.name + "/" + p;
-			return p;
-		}
-
 		// ------------------------------------------------------------ show
 		void Show(string path)
 		{
