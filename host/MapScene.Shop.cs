@@ -32,8 +32,7 @@ namespace Host
 			k.diamondsMenu = gems;
 			k.getCoinsSFX = c.Sfx("GetCoins");
 
-			// the start pop-up may have made the menu already (its fallback when energy is short)
-			Menu energy = c.popUpEnergy ?? (c.popUpEnergy = AddMenu(c, "PopUpEnergy"));
+			Menu energy = c.popUpEnergy = AddMenu(c, "PopUpEnergy");
 			c.Label("Energy", energy.transform);
 			PopUpEnergyScript e = energy.gameObject.AddComponent<PopUpEnergyScript>();
 			e.curentAP = Make.Text("EnergyNow", energy.transform);

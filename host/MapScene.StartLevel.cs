@@ -15,7 +15,7 @@ namespace Host
 			PopUpStartLevelScript s = menu.gameObject.AddComponent<PopUpStartLevelScript>();
 			s.mainMapScript = c.map;
 			s.menuMgr = c.menuMgr;
-			s.popUpEnergyMenu = c.popUpEnergy ?? (c.popUpEnergy = AddMenu(c, "PopUpEnergy"));
+			s.popUpEnergyMenu = c.popUpEnergy;
 			s.levelNameText = Make.Text("LevelName", t);
 			s.firstStar = Make.Image("Star1", t, Make.Sprite("Star"));
 			s.secondStar = Make.Image("Star2", t, Make.Sprite("Star"));

@@ -1,6 +1,6 @@
 // MapScene (build index 1): the map with its 200 levels, the HUD, the help screen, the daily-reward, rate and
-// coming-soon pop-ups, the quit question, the map's sounds and music. The start-level, characters, shop and
-// options parts are added by the partial hooks at the end of Build (other files); the map works without them.
+// coming-soon pop-ups, the quit question, the map's sounds and music. The characters, shop, start-level and
+// options parts are added by the partial hooks at the end of Build (other files).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,7 +22,7 @@ namespace Host
 			public List<GameObject> disabledObjects = new List<GameObject>();	// MenuManager.disabledObjects ([9] map bottom, [10] story); hooks append
 			public List<Text> texts = new List<Text>();							// MapScript.allTexts (translated by the Text's name); hooks append
 			public List<string> sounds = new List<string>();					// AudioCenter.sound roles, built after the hooks
-			public Menu popUpEnergy;				// Canvas/PopUpEnergy: the start pop-up's fallback, filled by AddShop
+			public Menu popUpEnergy;				// Canvas/PopUpEnergy (AddShop): the start pop-up opens it when energy is short
 
 			/// <summary>The AudioCenter index of a sound, added to the map's sounds if new.</summary>
 			public int Sfx(string role)
@@ -73,13 +73,12 @@ namespace Host
 			Make.Audio(music, "MapMusic", 120).loop = true;
 			music.AddComponent<MusicSourceScript>().awakeFadeInTime = 1;
 
-			AddStartLevel(c);
+			// each part after those it uses: the start pop-up opens the shop's energy pop-up, the options give every button its sound
 			AddCharacters(c);
 			AddShop(c);
+			AddStartLevel(c);
 			AddOptions(c);
 
-			// MapScript.Start reads transitionMenu: without the start-level part a bare menu stands in
-			if (c.map.transitionMenu == null) c.map.transitionMenu = Make.Menu("Transition", c.transitionRoot).GetComponent<Menu>();
 			c.menuMgr.disabledObjects = c.disabledObjects.ToArray();
 			c.map.allTexts = c.texts.ToArray();
 			AudioCenter audio = Make.Obj("AudioCenter").AddComponent<AudioCenter>();
