@@ -103,38 +103,20 @@ namespace Host
 			Btn("Buy", g.moreMovesMenu.transform, g, "AddMoreMoves", 5);
 			Btn("No", g.moreMovesMenu.transform, g, "AddMoreMoves", 0);
 
-			Menu gems = MenuOf("PopUpGems", c, "Diamonds");
-			Make.Add<PopUpGemsMenu>(gems.gameObject, p =>
+			PopUpGemsMenu gems = MapScene.GemsPopUp(c, texts);
+			PopUpCoinsScript coins = MapScene.CoinsPopUp(c, texts, menus, gems);
+			coins.coinsGainPlaceHolder = coins.transform;
+			coins.coinsGainParticles = Fx("CoinsGain");
+			g.popUpCoinsMenu = coins.GetComponent<Menu>();
+			PopUpEnergyScript energy = MapScene.EnergyPopUp(c, texts, menus, coins, p =>
 			{
-				p.gemsAmount = new Text[GlobalVariables.gemsAmounts.Length];
-				p.gemsCost = new Text[p.gemsAmount.Length];
-				Make.Packs(p.transform, p, "Gems", "AddGems", p.gemsAmount, p.gemsCost);
-			});
-			g.popUpCoinsMenu = MenuOf("PopUpCoins", c, "Coins");
-			Make.Add<PopUpCoinsScript>(g.popUpCoinsMenu.gameObject, p =>
-			{
-				p.coinsAmount = new Text[GlobalVariables.coinsAmounts.Length];
-				p.coinsCost = new Text[p.coinsAmount.Length];
-				Make.Packs(p.transform, p, "Coins", "AddCoins", p.coinsAmount, p.coinsCost);
-				p.currentCoinsText = Make.Text("CoinsNow", p.transform);
-				p.coinsGainPlaceHolder = p.transform;
-				p.coinsGainParticles = Fx("CoinsGain");
-				p.menuMgr = menus;
-				p.diamondsMenu = gems;
-			});
-			g.popUpEnergy = MenuOf("PopUpEnergy", c, "Energy");
-			Make.Add<PopUpEnergyScript>(g.popUpEnergy.gameObject, p =>
-			{
-				p.curentAP = Make.Text("EnergyNow", p.transform);
 				p.watchVideo = Make.UI("WatchVideo", p.transform);
 				p.energyFullCost = Make.Text("Cost", Btn("FullEnergy", p.watchVideo.transform, p, "FullEnergy").transform);
-				p.energyUpgradeCost = Make.Text("Cost", Btn("UpgradeEnergy", p.transform, p, "UpgradeEnergy").transform);
-				p.menuMgr = menus;
-				p.popUpCoinsMenu = g.popUpCoinsMenu;
-				p.energyGainHolder = p.coinsSpentHolder = p.transform;
-				p.energyGainParticles = Fx("EnergyGain");
-				p.coinsSpentParticles = Fx("CoinsSpent");
 			});
+			energy.energyGainHolder = energy.coinsSpentHolder = energy.transform;
+			energy.energyGainParticles = Fx("EnergyGain");
+			energy.coinsSpentParticles = Fx("CoinsSpent");
+			g.popUpEnergy = energy.GetComponent<Menu>();
 			g.optionsMenu = MenuOf("PauseMenu", c, "Pause", g, "PauseGame", "Resume");
 			Btn("Restart", g.optionsMenu.transform, g, "ResetGame");
 			Btn("Exit", g.optionsMenu.transform, g, "ExitGame");
@@ -155,7 +137,7 @@ namespace Host
 				h.characterButton = Btn("Characters", h.transform, Closer(g.helperMenu), "CloseSetMenu").gameObject;
 				h.normalButton = Btn("OK", h.transform, Closer(g.helperMenu), "CloseSetMenu").gameObject;
 			});
-			foreach (Menu m in new[] { g.popUpEnergy, g.popUpCoinsMenu, gems }) Btn("Close", m.transform, Closer(m), "CloseSetMenu");
+			foreach (Menu m in new[] { g.popUpEnergy, g.popUpCoinsMenu, gems.GetComponent<Menu>() }) Btn("Close", m.transform, Closer(m), "CloseSetMenu");
 
 			GameObject messages = Make.UI("Messages", c);
 			messages.AddComponent<Image>();
@@ -254,14 +236,8 @@ namespace Host
 		{
 			GameObject root = Make.UI("TransitionCanvas", null, 720, 1280, false);
 			root.AddComponent<Canvas>();
-			root.AddComponent<Animator>().AddEvent("IntroOut", 0.5f, "DeleteSelf");
-			TransitionScript t = root.AddComponent<TransitionScript>();
-			t.introCanvas = root;
-			t.fillBar = Make.Image("FillBar", root.transform, Make.Sprite("TransitionFillBar"));
-			t.fillBar.type = Image.Type.Filled;
-			t.tiger2D = Make.UI("Tiger", root.transform);
-			t.tiger2D.AddComponent<Animator>();
-			t.tipsText = Make.Text("Tip", root.transform);
+			root.AddComponent<Animator>();
+			TransitionScript t = MapScene.LoadingScreen(root, root, null);
 			t.allTexts = new[] { Make.Text("Loading", root.transform), Make.Text("Tips", root.transform) };
 			return t;
 		}
@@ -284,12 +260,7 @@ namespace Host
 		}
 
 		/// <summary>A text whose name is its language key (ChangeTexts fills it).</summary>
-		static Text Label(string key, Transform parent)
-		{
-			Text t = Make.Text(key, parent, key);
-			texts.Add(t);
-			return t;
-		}
+		static Text Label(string key, Transform parent) { return Make.Label(key, parent, texts); }
 
 		static Button Btn(string name, Transform parent, Object target, string method, object argument = null)
 		{
@@ -298,13 +269,8 @@ namespace Host
 			return b;
 		}
 
-		/// <summary>A particle effect prefab (Instantiate copies it; it ends after its duration).</summary>
-		static GameObject Fx(string role)
-		{
-			GameObject p = Make.Prefab(role);
-			p.AddComponent<ParticleSystem>().duration = 0.5f;
-			return p;
-		}
+		/// <summary>A particle effect prefab (Instantiate copies it; it ends after half a second).</summary>
+		static GameObject Fx(string role) { return Make.ParticlesPrefab(role, 0.5f); }
 
 		static SpriteRenderer Renderer(string name, Transform parent, bool enabled = true)
 		{

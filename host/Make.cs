@@ -35,6 +35,14 @@ namespace Host
 			return t;
 		}
 
+		/// <summary>A text whose name is its language key, added to the texts a scene translates (ChangeTexts fills it).</summary>
+		public static Text Label(string key, Transform parent, List<Text> texts)
+		{
+			Text t = Text(key, parent, key);
+			texts.Add(t);
+			return t;
+		}
+
 		public static Image Image(string name, Transform parent, Sprite sprite = null, bool active = true)
 		{
 			Image i = UI(name, parent, 100, 100, active).AddComponent<Image>();
@@ -56,10 +64,12 @@ namespace Host
 			return b;
 		}
 
-		/// <summary>A shop pop-up's pack buttons: button i calls method(i) and holds the pack's Amount and Price texts.</summary>
-		public static void Packs(Transform parent, UnityEngine.Object target, string name, string method, Text[] amounts, Text[] prices)
+		/// <summary>A shop pop-up's pack buttons, count of them: button i calls method(i) and holds the pack's Amount and Price texts.</summary>
+		public static void Packs(Transform parent, UnityEngine.Object target, string name, string method, int count, out Text[] amounts, out Text[] prices)
 		{
-			for (int i = 0; i < amounts.Length; i++)
+			amounts = new Text[count];
+			prices = new Text[count];
+			for (int i = 0; i < count; i++)
 			{
 				Button b = Button(name + i, parent, target, method, i);
 				amounts[i] = Text("Amount", b.transform);
@@ -114,6 +124,12 @@ namespace Host
 			p.duration = duration;
 			p.playOnAwake = playOnAwake;
 			return p;
+		}
+
+		/// <summary>A particle effect prefab (Instantiate copies it; it ends after its duration).</summary>
+		public static GameObject ParticlesPrefab(string role, float duration = 1)
+		{
+			return Engine.MakePrefab(Particles(role, null, duration).gameObject);
 		}
 
 		/// <summary>An object made as a prefab asset: outside the scene, copied by Instantiate.</summary>

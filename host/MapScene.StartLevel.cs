@@ -1,5 +1,6 @@
 // The map's start-level pop-up (goals, moves, energy cost, stars, a character slot per colour) and the
-// transition to the game scene (its open clip tells the map it is in; IntroOut ends in DeleteSelf).
+// transition to the game scene (its open clip tells the map it is in; IntroOut ends in DeleteSelf). The
+// loading screen is also the game's (LoadingScreen).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,8 +34,8 @@ namespace Host
 			s.textEnergyCost = Make.Text("EnergyCostAmount", t);
 			s.textAvailableEnergy = Make.Text("EnergyAmount", t);
 			s.energyParticlesHolder = s.textAvailableEnergy.transform;
-			s.energyGainParticles = ParticlesPrefab("EnergyGainParticles");
-			s.energySpendParticles = ParticlesPrefab("EnergySpendParticles");
+			s.energyGainParticles = Make.ParticlesPrefab("EnergyGainParticles");
+			s.energySpendParticles = Make.ParticlesPrefab("EnergySpendParticles");
 
 			// a slot per colour 1..5 (a tap switches to the colour's next unlocked character); each character's five looks
 			s.tapToSwitchHolder = Make.Image("TapToSwitch", t, Make.Sprite("TapToSwitch")).gameObject;
@@ -67,19 +68,26 @@ namespace Host
 		static Menu Transition(MapContext c)
 		{
 			GameObject g = Make.Menu("Transition", c.transitionRoot);
-			Animator a = g.GetComponent<Animator>();
-			a.AddEvent("IsOpen=true", 0.5f, "TransitIsIn");
-			a.AddEvent("IntroOut", 0.5f, "DeleteSelf");
+			g.GetComponent<Animator>().AddEvent("IsOpen=true", 0.5f, "TransitIsIn");
 			g.AddComponent<TransitIn>().mapScript = c.map;
-			TransitionScript s = g.AddComponent<TransitionScript>();
-			s.introCanvas = c.transitionRoot.gameObject;
-			s.fillBar = Make.Image("FillBar", g.transform, Make.Sprite("TransitionFillBar"));
-			s.fillBar.type = Image.Type.Filled;
-			s.tiger2D = Make.Image("Tiger", g.transform, Make.Sprite("Tiger2D")).gameObject;
-			s.tiger2D.AddComponent<Animator>();
-			s.tipsText = Make.Text("Tip", g.transform);
+			TransitionScript s = LoadingScreen(g, c.transitionRoot.gameObject, Make.Sprite("Tiger2D"));
 			s.allTexts = new[] { Make.Text("Loading", g.transform, "Loading") };
 			return g.GetComponent<Menu>();
+		}
+
+		/// <summary>A loading screen on g (its IntroOut ends in DeleteSelf) that keeps introCanvas through the load: the
+		/// fill bar, the tiger (an image if a sprite is given) and the tip; the scene adds the texts.</summary>
+		public static TransitionScript LoadingScreen(GameObject g, GameObject introCanvas, Sprite tiger)
+		{
+			g.GetComponent<Animator>().AddEvent("IntroOut", 0.5f, "DeleteSelf");
+			TransitionScript s = g.AddComponent<TransitionScript>();
+			s.introCanvas = introCanvas;
+			s.fillBar = Make.Image("FillBar", g.transform, Make.Sprite("TransitionFillBar"));
+			s.fillBar.type = Image.Type.Filled;
+			s.tiger2D = tiger != null ? Make.Image("Tiger", g.transform, tiger).gameObject : Make.UI("Tiger", g.transform);
+			s.tiger2D.AddComponent<Animator>();
+			s.tipsText = Make.Text("Tip", g.transform);
+			return s;
 		}
 	}
 }

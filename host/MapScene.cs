@@ -32,12 +32,7 @@ namespace Host
 			}
 
 			/// <summary>A text translated by its name (a key of the language files).</summary>
-			public Text Label(string key, Transform parent)
-			{
-				Text t = Make.Text(key, parent, key);
-				texts.Add(t);
-				return t;
-			}
+			public Text Label(string key, Transform parent) { return Make.Label(key, parent, texts); }
 		}
 
 		static partial void AddStartLevel(MapContext c);
@@ -94,8 +89,6 @@ namespace Host
 			t.localPosition = new Vector3(x, y, 0);
 			return t;
 		}
-
-		static GameObject ParticlesPrefab(string role) { return Engine.MakePrefab(Make.Particles(role, null).gameObject); }
 
 		static Vector2 LevelPosition(int id)
 		{
@@ -202,9 +195,9 @@ namespace Host
 			map.introTiger.AddComponent<Animator>().AddEvent("hit", 1, "TigerDown");
 			map.introTiger.AddComponent<IntroTiger>().mapScr = map;
 
-			map.particlesLevelWon = ParticlesPrefab("LevelWonParticles").GetComponent<ParticleSystem>();
-			map.particlesClearFilth = ParticlesPrefab("ClearFilthParticles");
-			map.particlesPlantFlowers = ParticlesPrefab("PlantFlowersParticles");
+			map.particlesLevelWon = Make.ParticlesPrefab("LevelWonParticles").GetComponent<ParticleSystem>();
+			map.particlesClearFilth = Make.ParticlesPrefab("ClearFilthParticles");
+			map.particlesPlantFlowers = Make.ParticlesPrefab("PlantFlowersParticles");
 			map.delayForClearParticles = 0.5f;
 			map.delayClearAfterParticles = 0.5f;
 			map.delayForFlowerParticles = 1;
@@ -255,14 +248,14 @@ namespace Host
 			s.timeHolder = Make.UI("EnergyTimer", ui).AddComponent<CanvasGroup>();
 			s.textTime = Make.Text("EnergyTime", s.timeHolder.transform);
 			s.energyGainHolder = s.textAP.transform;
-			s.energyGainParticles = ParticlesPrefab("EnergyGainParticles");
+			s.energyGainParticles = Make.ParticlesPrefab("EnergyGainParticles");
 			s.textCoin = Make.Text("CoinsAmount", ui);
 			s.tokensText = Make.Text("TokensAmount", ui);
 			DiamondAmount d = Make.UI("Diamonds", ui).AddComponent<DiamondAmount>();
 			d.diamondAmount = Make.Text("DiamondsAmount", d.transform);
 			d.diamondParticlesHolder = d.transform;
-			d.diamondGainParticles = ParticlesPrefab("DiamondGainParticles");
-			d.diamondSpentParticles = ParticlesPrefab("DiamondSpentParticles");
+			d.diamondGainParticles = Make.ParticlesPrefab("DiamondGainParticles");
+			d.diamondSpentParticles = Make.ParticlesPrefab("DiamondSpentParticles");
 			c.map.reminder = Make.Image("Reminder", ui, Make.Sprite("GrowReminder")).gameObject;
 			c.disabledObjects.Add(c.map.reminder);
 
