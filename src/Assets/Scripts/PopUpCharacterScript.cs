@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // the character pop-up (the Menu "PopUpCharacter"): a character card opens it and calls PrepareCard
-public class PopUpCharacterScript : MonoBehaviour
-{
+public class PopUpCharacterScript : MonoBehaviour {
 	public CharactersMenuScript charactersMenu;		// its cards are refreshed after a grow
 
 	public OneCharacterSprites[] characterSprites;	// per character: (0) below 5, (1) 5, (2) 10, (3) 15, (4) 20
@@ -17,8 +16,7 @@ public class PopUpCharacterScript : MonoBehaviour
 
 	private int characterID;
 
-	public void PrepareCard(int _characterID)
-	{
+	public void PrepareCard (int _characterID) {
 		characterID = _characterID;
 		CharacterClass tempCharacter = ProfileManager.characters[characterID];
 		int lvl = tempCharacter.charLvl;
@@ -26,21 +24,17 @@ public class PopUpCharacterScript : MonoBehaviour
 		characterName.text = LanguageManager.characterName[characterID];
 		characterLevel.text = lvl.ToString();
 		int setIndex = lvl / 5;
-		if (setIndex > 4)
-		{
+		if (setIndex > 4) {
 			setIndex = 4;
 		}
 		characterImage.sprite = characterSprites[characterID][setIndex];
 		damageNow.text = tempCharacter.charDamage[lvl].ToString();
 
-		if (lvl < tempCharacter.charMaxLvl)
-		{
+		if (lvl < tempCharacter.charMaxLvl) {
 			damageNext.text = tempCharacter.charDamage[lvl + 1].ToString();
 			growCoins.text = tempCharacter.charEvo1[lvl + 1].ToString();
 			growDiamonds.text = tempCharacter.charEvo2[lvl + 1].ToString();
-		}
-		else
-		{
+		} else {
 			damageNext.text = "-";
 			growCoins.text = "-";
 			growDiamonds.text = "-";
@@ -48,18 +42,15 @@ public class PopUpCharacterScript : MonoBehaviour
 	}
 
 	// the grow button's onClick
-	public void Grow()
-	{
+	public void Grow () {
 		CharacterClass tempCharacter = ProfileManager.characters[characterID];
-		if (!ProfileManager.allowCharacterGrow || !tempCharacter.charUnlocked || tempCharacter.charLvl >= tempCharacter.charMaxLvl)
-		{
+		if (!ProfileManager.allowCharacterGrow || !tempCharacter.charUnlocked || tempCharacter.charLvl >= tempCharacter.charMaxLvl) {
 			return;
 		}
 
 		int coins = tempCharacter.charEvo1[tempCharacter.charLvl + 1];
 		int diamonds = tempCharacter.charEvo2[tempCharacter.charLvl + 1];
-		if (ProfileManager.evo1 < coins || ProfileManager.evo2 < diamonds)
-		{
+		if (ProfileManager.evo1 < coins || ProfileManager.evo2 < diamonds) {
 			return;
 		}
 
@@ -68,12 +59,10 @@ public class PopUpCharacterScript : MonoBehaviour
 		ProfileManager.UpgradeCharacter(characterID);
 
 		// negative: spent
-		if (coins > 0)
-		{
+		if (coins > 0) {
 			AnalyticsManager.Instance.ResourceEvent(-coins, "Coins", "Character", tempCharacter.fileName);
 		}
-		if (diamonds > 0)
-		{
+		if (diamonds > 0) {
 			AnalyticsManager.Instance.ResourceEvent(-diamonds, "Gems", "Character", tempCharacter.fileName);
 		}
 
