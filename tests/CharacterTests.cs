@@ -1,28 +1,21 @@
 // The characters: growing one through its pop-up, and the rules behind it (the grow refused when locked,
 // unaffordable or at the maximum; locked and unlocked cards).
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
 	public class CharacterTests
 	{
 		const string Cards = "Canvas/CharactersMenu/Pages/Content/";
-		static string Text(string path) { return TestGame.Find(path).GetComponent<Text>().text; }
-		static bool Active(string path) { return TestGame.Find(path).activeInHierarchy; }
-		static string CurrentMenu() { return TestGame.Find("Canvas").GetComponent<MenuManager>().CurrentMenu.name; }
 
 		/// <summary>A player past the first run whose won levels reach this one, on the map with these coins.</summary>
 		static TestGame OnTheMap(int unlockedLevel, int coins)
 		{
-			TestGame game = new TestGame();
-			PreviewLabs.PlayerPrefs.SetInt("FirstTime", 0);
-			for (int i = 1; i < unlockedLevel; i++) PreviewLabs.PlayerPrefs.SetInt(i.ToString(), 3);
-			PreviewLabs.PlayerPrefs.SetInt(unlockedLevel.ToString(), 2);
-			PreviewLabs.PlayerPrefs.Flush();
-			game.Restart();
-			game.Start("MapScene", 1);
+			TestGame game = PlayerOnTheMap(Enumerable.Repeat(3, unlockedLevel - 1).Append(2).ToArray());
 			ProfileManager.addCoins(coins - ProfileManager.evo1);
 			return game;
 		}

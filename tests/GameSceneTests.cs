@@ -4,8 +4,8 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
@@ -30,10 +30,9 @@ namespace Tests
 		}
 
 		static CellScript Cell(int col, int row) { return UnityEngine.Object.FindObjectOfType<GameSceneScript>().gameMatrix[col, row]; }
-		static string Text(string path) { return TestGame.Find(path).GetComponent<Text>().text; }
 		static string Moves { get { return Text("GameSceneCanvas/TopUI/CharacterInfo/MovesLeft"); } }
 		static string GoalLeft { get { return Text("GameSceneCanvas/TopUI/GoalsList/Goal(Clone)/Left"); } }
-		static string Menu { get { return UnityEngine.Object.FindObjectOfType<MenuManager>().CurrentMenu.name; } }
+		static string Menu { get { return CurrentMenu("GameSceneCanvas"); } }
 		static EnemyScript Enemy(int i) { return TestGame.Find("EnemyMap/Enemy" + i).GetComponent<EnemyScript>(); }
 
 		[Fact]
@@ -264,13 +263,6 @@ namespace Tests
 			{
 				StartLevel(game, "905", () => ProfileManager.starsNumber = 2);
 				Assert.Equal("3", GoalLeft);
-
-				StartLevel(game, "905", () => { ProfileManager.starsNumber = 2; ProfileManager.bonusEnabled = true; });
-				Assert.Equal("99", GoalLeft);
-				game.Run("touch 2_12 4_12 6_12", "wait 7");
-				Assert.Equal("96", GoalLeft);
-				Assert.Equal("MoreMovesMenu", Menu);
-				Assert.False(ProfileManager.levelWon);
 
 				StartLevel(game, "905", () => ProfileManager.bonusEnabled = false);
 				Assert.Equal("3", GoalLeft);

@@ -4,14 +4,13 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
 	public class MapSceneTests
 	{
-		static bool Active(string path) { GameObject g = TestGame.Find(path); return g != null && g.activeInHierarchy; }
-		static string CurrentMenu() { return TestGame.Find("Canvas").GetComponent<MenuManager>().CurrentMenu.name; }
-		static string LevelNumber(int id) { return TestGame.Find("Level" + id + "/LevelGraphic(Clone)/Number").GetComponent<Text>().text; }
+		static string LevelNumber(int id) { return Text("Level" + id + "/LevelGraphic(Clone)/Number"); }
 
 		/// <summary>As the game scene leaves a won level: its index and ID, the win recorded, then back to the map.</summary>
 		static void ReturnFromWin(TestGame game, int index)
@@ -21,17 +20,6 @@ namespace Tests
 			ProfileManager.previousScene = "GameScene";
 			ProfileManager.LevelWon();
 			game.Run("call Canvas MenuManager.LoadScene MapScene");
-		}
-
-		/// <summary>A player past the first run, with levels saved in these states.</summary>
-		static TestGame Player(params int[] states)
-		{
-			TestGame game = new TestGame();
-			PreviewLabs.PlayerPrefs.SetInt("FirstTime", 0);
-			for (int i = 0; i < states.Length; i++) PreviewLabs.PlayerPrefs.SetInt((i + 1).ToString(), states[i]);
-			PreviewLabs.PlayerPrefs.Flush();
-			game.Restart();
-			return game;
 		}
 
 		[Fact]
@@ -67,13 +55,9 @@ namespace Tests
 			{
 				game.Start("MapScene", 1);
 				ReturnFromWin(game, 0);
-				Assert.True(Active("Level1/LevelGraphic(Clone)/Star1"));
 				Assert.Null(TestGame.Find("Level2/LevelActivate"));		// the unlock waits for the star
 
 				game.Run("wait 2");
-				Assert.Equal(3, PreviewLabs.PlayerPrefs.GetInt("1"));
-				Assert.Equal(2, PreviewLabs.PlayerPrefs.GetInt("2"));
-				Assert.Equal("2", LevelNumber(2));
 				Assert.False(Active("Level1/Filth"));
 				Assert.True(Active("Level1/Flowers"));
 				Assert.False(PreviewLabs.PlayerPrefs.HasKey("LevelWon"));

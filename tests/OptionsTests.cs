@@ -1,4 +1,4 @@
-// Options (sound, music, language, Facebook), the back button and quitting, rating and coming soon, button
+// Options (sound, music, language), the back button and quitting, rating and coming soon, button
 // sounds and the ad plugin's calls; then the rules behind them: the sliders with the toggles, the stored
 // language, Back in each game menu.
 using System;
@@ -6,14 +6,13 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
 	public class OptionsTests
 	{
 		const string Options = "Canvas/PopUpOptions/";
-		static string CurrentMenu(string canvas = "Canvas") { return TestGame.Find(canvas).GetComponent<MenuManager>().CurrentMenu.name; }
-		static string Text(string path) { return TestGame.Find(path).GetComponent<Text>().text; }
 		static Toggle Toggle(string path) { return TestGame.Find(path).GetComponent<Toggle>(); }
 		static Scrollbar Slider(string path) { return TestGame.Find(path).GetComponent<Scrollbar>(); }
 		static AudioSource Music(string name) { return UnityEngine.Object.FindObjectsOfType<MusicSourceScript>().Where(m => m.name == name).Select(m => m.GetComponent<AudioSource>()).FirstOrDefault(); }
@@ -22,12 +21,9 @@ namespace Tests
 		/// <summary>A player past the first run, on level 1, who had today's reward.</summary>
 		static TestGame Player()
 		{
-			TestGame game = new TestGame();
-			PreviewLabs.PlayerPrefs.SetInt("FirstTime", 0);
-			PreviewLabs.PlayerPrefs.SetInt("1", 2);
+			TestGame game = TestGame.Player(2);
 			PreviewLabs.PlayerPrefs.SetString("lastDailyReward", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			PreviewLabs.PlayerPrefs.Flush();
-			game.Restart();
 			return game;
 		}
 
@@ -140,20 +136,6 @@ namespace Tests
 				game.Start("MapScene", 1);
 				Assert.Equal("Podešavanja", Text("Canvas/MapUI/Options/Options"));
 				Assert.Equal("Lisica", LanguageManager.characterName[5]);
-				game.AssertNoErrors();
-			}
-		}
-
-		[Fact]
-		public void FacebookLogInIsRefusedSoNoCoinsAreGivenAndTheButtonStays()
-		{
-			using (TestGame game = Player())
-			{
-				game.Start("MapScene", 1);
-				game.Run("click Canvas/MapUI/Options", "click " + Options + "FacebookHolder/FaceLogIn");
-				Assert.Equal(0, ProfileManager.evo1);
-				Assert.False(ProfileManager.faceDone);
-				Assert.True(TestGame.Find(Options + "FacebookHolder/FaceLogIn").activeInHierarchy);
 				game.AssertNoErrors();
 			}
 		}

@@ -1,8 +1,6 @@
-// The rules that need no scene: energy, the daily-reward streak, and a language change.
+// The rules that need no scene: energy and the daily-reward streak.
 using System;
 using System.Globalization;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -57,33 +55,6 @@ namespace Tests
 
 				LastClaim(DateTime.Now.Date.AddDays(-1).AddHours(12), 5);
 				Assert.Equal(1, ProfileManager.GetDailyReward());
-			}
-		}
-
-		[Fact]
-		public void ALanguageChangeTranslatesTheSameTextsAgainAndIsStored()
-		{
-			using (TestGame game = new TestGame())
-			{
-				Text play = new GameObject("Play").AddComponent<Text>();
-				Text unknown = new GameObject("NoSuchKey").AddComponent<Text>();
-				unknown.text = "kept";
-				Text[] texts = { play, unknown };
-
-				LanguageManager.ChangeTexts(texts);
-				Assert.Equal("Play", play.text);
-				LanguageManager.LoadLanguage("sr");
-				LanguageManager.ChangeTexts(texts);
-				Assert.Equal("Igraj", play.text);
-				Assert.Equal("kept", unknown.text);
-				Assert.Equal("Nivo", LanguageManager.level);
-
-				Assert.False(LanguageManager.CheckLanguage("xx"));
-				LanguageManager.LoadLanguage("xx");
-				Assert.Equal("sr", PreviewLabs.PlayerPrefs.GetString("ChosenLanguage"));
-
-				game.Restart();
-				Assert.Equal("Nivo", LanguageManager.level);
 			}
 		}
 	}

@@ -3,20 +3,19 @@
 using System;
 using System.Globalization;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
 	public class ShopTests
 	{
-		static string Text(string path) { return TestGame.Find(path).GetComponent<Text>().text; }
-		static string Menu { get { return StartLevelTests.CurrentMenu(); } }
+		static string Menu { get { return CurrentMenu(); } }
 
 		[Fact]
 		public void BuyCoinsWithDiamondsThroughThePopUp()
 		{
-			using (TestGame game = StartLevelTests.Player())
+			using (TestGame game = PlayerOnTheMap(2))
 			{
 				game.Run("click Canvas/MapUI/Debug", "click Canvas/MapUI/DebugPanel/AddMoreDiamods", "click Canvas/MapUI/OpenPopUpCoins");
 				Assert.Equal("PopUpCoins", Menu);
@@ -44,7 +43,7 @@ namespace Tests
 		[Fact]
 		public void TooFewDiamondsForCoinsChangeNothingAndOpenTheDiamondsPopUp()
 		{
-			using (TestGame game = StartLevelTests.Player())
+			using (TestGame game = PlayerOnTheMap(2))
 			{
 				game.Run("click Canvas/MapUI/OpenPopUpCoins", "click PopUpCoins/Coins0");
 				Assert.Equal("PopUpGems", Menu);
@@ -60,7 +59,7 @@ namespace Tests
 		[Fact]
 		public void EnergyRefillsOnePerTenMinutesUpToTheMaximumAndTheCounterShowsTheNext()
 		{
-			using (TestGame game = StartLevelTests.Player())
+			using (TestGame game = PlayerOnTheMap(2))
 			{
 				foreach (int energy in new[] { 10, 19 })
 				{
@@ -84,7 +83,7 @@ namespace Tests
 		[Fact]
 		public void EnergyUpgradeAddsTwoAndFillsOrOpensTheCoinsPopUpAndTheAdRewardStopsAtTheMaximum()
 		{
-			using (TestGame game = StartLevelTests.Player())
+			using (TestGame game = PlayerOnTheMap(2))
 			{
 				ProfileManager.subtractAP(6);
 				game.Run("click Canvas/MapUI/OpenPopUpEnergy", "click PopUpEnergy/UpgradeEnergy");
@@ -114,7 +113,7 @@ namespace Tests
 		[Fact]
 		public void DiamondPurchasesAreRefusedUnlessPaidThenGrantThePackAndLargerPacksRemoveAds()
 		{
-			using (TestGame game = StartLevelTests.Player())
+			using (TestGame game = PlayerOnTheMap(2))
 			{
 				game.Run("call ZenvirixCMS ZenvirixCMS.PriceInApp \"large#1,99 €\"", "click Canvas/MapUI/OpenPopUpGems");
 				Assert.Equal("1,99 €", Text("PopUpGems/Gems2/Price"));

@@ -3,31 +3,18 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.TestGame;
 
 namespace Tests
 {
 	public class StartLevelTests
 	{
-		static string Text(string path) { return TestGame.Find(path).GetComponent<Text>().text; }
 		static string Sprite(string path) { return TestGame.Find(path).GetComponent<Image>().sprite.name; }
-		internal static string CurrentMenu(string canvas = "Canvas") { return TestGame.Find(canvas).GetComponent<MenuManager>().CurrentMenu.name; }
-
-		/// <summary>A player past the first run (level 1 unlocked), on the map.</summary>
-		internal static TestGame Player()
-		{
-			TestGame game = new TestGame();
-			PreviewLabs.PlayerPrefs.SetInt("FirstTime", 0);
-			PreviewLabs.PlayerPrefs.SetInt("1", 2);
-			PreviewLabs.PlayerPrefs.Flush();
-			game.Restart();
-			game.Start("MapScene", 1);
-			return game;
-		}
 
 		[Fact]
 		public void StartALevelFromTheMap()
 		{
-			using (TestGame game = Player())
+			using (TestGame game = PlayerOnTheMap(2))		// level 1 unlocked
 			{
 				ProfileManager.characters[5].charUnlocked = true;		// the fox: a second red character
 				ProfileManager.subtractAP(19);
@@ -77,7 +64,7 @@ namespace Tests
 		[Fact]
 		public void LevelOneWonByOneChainAddsItsStarAndUnlocksLevelTwoOnTheMap()
 		{
-			using (TestGame game = Player())
+			using (TestGame game = PlayerOnTheMap(2))		// level 1 unlocked
 			{
 				game.Run("click Level1/LevelGraphic(Clone)", "click PopUpStartLevel/Play", "wait 6");
 				Assert.Equal("TopUI", CurrentMenu("GameSceneCanvas"));

@@ -8,6 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -54,7 +55,35 @@ namespace Tests
 			return Log.ToString(from, Log.Length - from);
 		}
 
+		/// <summary>A fresh run of a player past the first run (no intro or help), with levels 1, 2, ... saved in these
+		/// states: the program restarted on that saved data, no scene started yet.</summary>
+		public static TestGame Player(params int[] levelStates)
+		{
+			TestGame game = new TestGame();
+			PreviewLabs.PlayerPrefs.SetInt("FirstTime", 0);
+			for (int i = 0; i < levelStates.Length; i++) PreviewLabs.PlayerPrefs.SetInt((i + 1).ToString(), levelStates[i]);
+			PreviewLabs.PlayerPrefs.Flush();
+			game.Restart();
+			return game;
+		}
+
+		/// <summary>The same player, on the map after its first second.</summary>
+		public static TestGame PlayerOnTheMap(params int[] levelStates)
+		{
+			TestGame game = Player(levelStates);
+			game.Start("MapScene", 1);
+			return game;
+		}
+
 		public static GameObject Find(string path) { return Host.Session.Find(path); }
+
+		/// <summary>The open menu of the canvas's MenuManager.</summary>
+		public static string CurrentMenu(string canvas = "Canvas") { return Find(canvas).GetComponent<MenuManager>().CurrentMenu.name; }
+
+		public static string Text(string path) { return Find(path).GetComponent<Text>().text; }
+
+		/// <summary>The object is there and active in the hierarchy.</summary>
+		public static bool Active(string path) { GameObject g = Find(path); return g != null && g.activeInHierarchy; }
 
 		/// <summary>No exception or error was logged.</summary>
 		public void AssertNoErrors() { Assert.True(Debug.errors.Count == 0, string.Join("\n", Debug.errors) + "\n" + Log); }
