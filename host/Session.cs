@@ -312,8 +312,6 @@ namespace Host
 		static void Key(string name)
 		{
 			KeyCode k = (KeyCode)Enum.Parse(typeof(KeyCode), name);
-			Input.PressKey(k);
-			Step();
 			Input.ReleaseKey(k);
 			Step();
 			Settle();

@@ -49,7 +49,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int b) { return b == 0 && mouseHeld; }
 		public static bool GetMouseButtonUp(int b) { return b == 0 && mouseUp; }
 
-		public static void PressKey(KeyCode k) { }	// the game reads only releases (GetKeyUp)
 		public static void ReleaseKey(KeyCode k) { up.Add(k); }
 		public static void MouseDown(Vector3 p) { mousePosition = p; mouseDown = mouseHeld = true; }
 		public static void MouseMove(Vector3 p) { mousePosition = p; }
@@ -152,10 +151,8 @@ namespace UnityEngine
 	/// <summary>The Android bridge: off Android, Unity throws on every use.</summary>
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { throw new Exception("AndroidJavaObject: Java classes are only available on Android"); }
 		protected AndroidJavaObject() { throw new Exception("AndroidJavaObject: Java classes are only available on Android"); }
 		public void Call(string method, params object[] args) { }
-		public T Call<T>(string method, params object[] args) { return default(T); }
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject
