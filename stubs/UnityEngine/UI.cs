@@ -231,18 +231,16 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A scroll view: dragging moves the content; the normalized positions follow the content's place.</summary>
-	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+	/// <summary>A scroll view: dragging moves the content; the horizontal normalized position follows the content's place.</summary>
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler
 	{
-		public RectTransform content, viewport;
-		public bool horizontal = true, vertical = true, inertia = true;
-		public float decelerationRate = 0.135f, elasticity = 0.1f;
-		public Vector2 velocity;
+		public RectTransform content;
+		public bool horizontal = true, vertical = true;
+		public float decelerationRate = 0.135f;
 
-		RectTransform View { get { return viewport != null ? viewport : (RectTransform)transform; } }
 		float Room(int axis)
 		{
-			RectTransform view = View;
+			RectTransform view = (RectTransform)transform;
 			return axis == 0 ? content.rect.width - view.rect.width : content.rect.height - view.rect.height;
 		}
 		public float horizontalNormalizedPosition
@@ -250,35 +248,22 @@ namespace UnityEngine.UI
 			get { float r = Room(0); return r <= 0 ? 0 : -content.anchoredPosition.x / r; }
 			set { float r = Room(0); content.anchoredPosition = new Vector2(r <= 0 ? 0 : -value * r, content.anchoredPosition.y); }
 		}
-		public float verticalNormalizedPosition
-		{
-			get { float r = Room(1); return r <= 0 ? 0 : -content.anchoredPosition.y / r; }
-			set { float r = Room(1); content.anchoredPosition = new Vector2(content.anchoredPosition.x, r <= 0 ? 0 : -value * r); }
-		}
-		public Vector2 normalizedPosition
-		{
-			get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-			set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
-		}
-		public void StopMovement() { velocity = Vector2.zero; }
 		Vector2 dragStart, dragged;
-		public void OnBeginDrag(PointerEventData e) { velocity = Vector2.zero; dragged = Vector2.zero; if (content != null) dragStart = content.anchoredPosition; }
+		public void OnBeginDrag(PointerEventData e) { dragged = Vector2.zero; if (content != null) dragStart = content.anchoredPosition; }
 		public void OnDrag(PointerEventData e)
 		{
 			if (content == null) return;
 			dragged += new Vector2(horizontal ? e.delta.x : 0, vertical ? e.delta.y : 0);
-			Vector2 p = new Vector2(Elastic(dragStart.x + dragged.x, 0), Elastic(dragStart.y + dragged.y, 1));
-			velocity = (p - content.anchoredPosition) / Time.unscaledDeltaTime;
-			content.anchoredPosition = p;
+			content.anchoredPosition = new Vector2(Elastic(dragStart.x + dragged.x, 0), Elastic(dragStart.y + dragged.y, 1));
 		}
 		/// <summary>Elastic movement: past an end, the content moves only a rubber-band part of the drag.</summary>
 		float Elastic(float position, int axis)
 		{
-			float size = axis == 0 ? View.rect.width : View.rect.height;
+			Rect view = ((RectTransform)transform).rect;
+			float size = axis == 0 ? view.width : view.height;
 			float end = Mathf.Clamp(position, -Mathf.Max(Room(axis), 0), 0), over = position - end;
 			return end + (1 - 1 / (Mathf.Abs(over) * 0.55f / size + 1)) * size * Mathf.Sign(over);
 		}
-		public void OnEndDrag(PointerEventData e) { velocity = Vector2.zero; }
 	}
 
 	public class LayoutElement : UIBehaviour
