@@ -33,7 +33,7 @@ namespace Host
 			LevelEditorPrepareGameField field = Make.UI("Field", canvas.transform, 680, 600).AddComponent<LevelEditorPrepareGameField>();
 			field.premadeCell = CellPrefab();
 
-			LevelEditorChooseBalls palette = Make.UI("Palette", canvas.transform, 680, 100).AddComponent<LevelEditorChooseBalls>();
+			LevelEditorChooseBall palette = Make.UI("Palette", canvas.transform, 680, 100).AddComponent<LevelEditorChooseBall>();
 			GameObject ball = Make.Image("Ball", palette.transform).gameObject;
 			ball.AddComponent<CanvasGroup>();
 			ball.AddComponent<LevelEditorBallScript>();

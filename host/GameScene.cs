@@ -253,7 +253,8 @@ namespace Host
 
 		static CloseMenu Closer(Menu m)
 		{
-			CloseMenu close = m.GetComponent<CloseMenu>() ?? m.gameObject.AddComponent<CloseMenu>();
+			CloseMenu close = m.GetComponent<CloseMenu>();
+			if (close == null) close = m.gameObject.AddComponent<CloseMenu>();
 			close.menuMgr = menus;
 			close.menu = m;
 			return close;

@@ -81,6 +81,8 @@ namespace Tests
 				game.Run("click Canvas/PopUpCharacter/Close", "click " + Cards + "Page0/Card0", "click Canvas/PopUpCharacter/Grow");
 				Assert.Equal("-", Text("Canvas/PopUpCharacter/GrowCoins"));
 				Assert.Equal(tiger.charMaxLvl, tiger.charLvl);
+				ProfileManager.UpgradeCharacter(0);
+				Assert.Equal(tiger.charMaxLvl, tiger.charLvl);
 				Assert.Equal(1050, ProfileManager.evo1);
 				Assert.False(Active(Cards + "Page0/Card0/NameBackground/ButtonUpgrade/Reminder"));
 				game.AssertNoErrors();

@@ -67,7 +67,10 @@ namespace Tests
 					"1", "1,1000,1,1,1,0,1,2", "4,2500,2,2,2,0,1,2" }, saved[50..55]);
 				Assert.Equal(new[] { "2", saved[57], "1,3", "", "1,1,0,1" }, saved[56..61]);
 
+				game.Run("set LoadSave/LevelName InputField.text 1", "click LoadSave/Load");
+				Assert.True(TestGame.Find("LoadSave/Tutorial").GetComponent<UnityEngine.UI.Toggle>().isOn);
 				game.Run("call LoadSave LevelEditorLoadSave.ResetAll", "set LoadSave/LevelName InputField.text ed", "click LoadSave/Load");
+				Assert.False(TestGame.Find("LoadSave/Tutorial").GetComponent<UnityEngine.UI.Toggle>().isOn);
 				Assert.Equal("3020", Layers("Cell_4_6"));
 				Assert.Equal("4000", Layers("Cell_5_6"));
 				Assert.Equal("2010", Layers("Cell_6_6"));

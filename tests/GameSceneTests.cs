@@ -40,7 +40,7 @@ namespace Tests
 		{
 			using (TestGame game = new TestGame())
 			{
-				StartLevel(game, "901", () => { ProfileManager.curLevel = 3; ProfileManager.characterToUnlock = 5; });
+				StartLevel(game, "901", () => { ProfileManager.curLevel = 3; ProfileManager.characterToUnlock = 5; ProfileManager.curLevelLotteryModifier = 2; });
 				Assert.Equal("TopUI", Menu);
 				Assert.False(ProfileManager.characters[5].charUnlocked);
 				int coins = ProfileManager.evo1;
@@ -50,10 +50,11 @@ namespace Tests
 				Assert.Equal(0, Cell(4, 10).crate);
 				Assert.True(Enemy(0).health <= 0);
 				Assert.Equal("4", Moves);
+				Assert.Equal("10", Text("EnemyPrize/Amount"));
 
 				game.Run("wait 5");
 				Assert.Equal("WinnerScreen 1", Menu);
-				Assert.Equal(coins + 5, ProfileManager.evo1);
+				Assert.Equal(coins + 10, ProfileManager.evo1);
 				Assert.Equal(new[] { 1, 3, 0, 0, 0, 0, 1, 0, 0, 2 }, ProfileManager.achivments.Take(10).ToArray());
 				Assert.True(ProfileManager.levelWon);
 				Assert.Equal(3, PreviewLabs.PlayerPrefs.GetInt("LevelWon"));

@@ -1,6 +1,6 @@
 // Options (sound, music, language), the back button and quitting, rating and coming soon, button
-// sounds and the ad plugin's calls; then the rules behind them: the sliders with the toggles, the stored
-// language, Back in each game menu.
+// sounds and the ad plugin's calls; then the rules behind them: a sound's priority when every source is busy,
+// the sliders with the toggles, the stored language, Back in each game menu.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -243,11 +243,34 @@ namespace Tests
 				Assert.Contains("Trenutno vreme na serveru je: ", printed);
 				Assert.Contains("Procitana vrednost za option:Daily i field:dailyReward sa servera je: 50", printed);
 				Assert.True(ZenvirixCMS.cmsReady && ZenvirixCMS.bannerReady);
+
+				printed = game.Run("call ZenvirixCMS ZenvirixCMS.GetValueFromServerWithValues 1 2");
+				Assert.Contains("Error Contacting Android!", printed);
+				Assert.DoesNotContain("error:", printed);
 				game.AssertNoErrors();
 			}
 		}
 
 		// ------------------------------------------------------------ rules
+		[Fact]
+		public void WithEverySourceBusyASoundCutsOnlyOneOfLowerPriority()
+		{
+			using (TestGame game = Player())
+			{
+				game.Start("MapScene", 1);
+				AudioCenter audio = AudioCenter.instance;
+				AudioSource[] sources = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.name.StartsWith("SoundSource")).ToArray();
+				Func<int, bool> playing = i => sources.Any(s => s.isPlaying && s.clip == audio.sound[i].soundSource.clip);
+				for (int i = 0; i < sources.Length; i++) audio.PlaySFX(0);
+				audio.sound[1].soundSource.priority = 255;
+				audio.PlaySFX(1);
+				Assert.False(playing(1));
+				audio.sound[2].soundSource.priority = 0;
+				audio.PlaySFX(2);
+				Assert.True(playing(2));
+				game.AssertNoErrors();
+			}
+		}
 
 		[Fact]
 		public void ASliderAtZeroTurnsItsSoundOffAboveZeroOnAndTheToggleBringsBackTheOldVolume()

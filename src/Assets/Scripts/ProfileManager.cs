@@ -479,7 +479,7 @@ public class ProfileManager : MonoBehaviour {
 	}
 
 	public static void UpgradeCharacter(int index) {
-		if (characters[index].charLvl < (characters[index].charMaxLvl+1)) {
+		if (characters[index].charLvl < characters[index].charMaxLvl) {
 			characters[index].charLvl += 1;
 			SaveCharacters();
 		}

@@ -507,7 +507,7 @@ public class ZenvirixCMS : MonoBehaviour {
 	[Obsolete]
 	public void GetValueFromServerWithValues(int option_ID, int field_ID)
 	{
-		statusText = "Kliknut je GetValueFromServer sa optionID-jem: " + optionID.ToString() + " , i fieldID-jem: " + fieldID.ToString();
+		statusText = "Kliknut je GetValueFromServer sa optionID-jem: " + option_ID.ToString() + " , i fieldID-jem: " + field_ID.ToString();
 		try
 		{
 			using (AndroidJavaClass clsUnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
@@ -528,7 +528,7 @@ public class ZenvirixCMS : MonoBehaviour {
 	[Obsolete]
 	public void GetValueFromServer()
 	{
-		statusText = "Kliknut je GetValueFromServer sa optionID-jem: " + optionID.ToString() + " , i fieldID-jem: " + fieldID.ToString();
+		statusText = "Kliknut je GetValueFromServer sa optionID-jem: " + optionID + " , i fieldID-jem: " + fieldID;
 		try
 		{
 			using (AndroidJavaClass clsUnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))

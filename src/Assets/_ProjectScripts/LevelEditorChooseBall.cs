@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class LevelEditorChooseBalls : MonoBehaviour 
+public class LevelEditorChooseBall : MonoBehaviour 
 {
 	public GameObject premadeBall;				// tipska kuglica koja se pravi u onoliko primeraka  koliko postoji tipova kuglica
 	public LevelEditorBallInfo[] ballTypes;		// definisane kuglice

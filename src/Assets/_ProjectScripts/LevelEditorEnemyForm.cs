@@ -127,7 +127,9 @@ public class LevelEditorEnemyForm :  MonoBehaviour , IPointerEnterHandler , IPoi
 	
 	public void ChangeEnergy(string text)
 	{
-		enemyEnergy = int.Parse(text);
+		int energy;
+		if(int.TryParse(text, out energy))
+			enemyEnergy = energy;
 	}
 	
 	public void ChangeTurns(int dif)

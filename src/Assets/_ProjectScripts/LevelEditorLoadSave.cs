@@ -86,8 +86,7 @@ public class LevelEditorLoadSave : MonoBehaviour
 			string[] tempArr = new string[2];						// za razdvajanje thema,tutoriala i cene
 			tempArr = txtLevelData[1].Split(',');
 			levelSkin.text = tempArr[0];
-			if(tempArr[1] == "1")
-				tutorial.isOn = true;
+			tutorial.isOn = tempArr[1] == "1";
 			energyCost.text = tempArr[2];
 
 			tempArr = txtLevelData[5*mainCellRow + 11].Split(',');	// verovatnoće za lopice
@@ -164,9 +163,10 @@ public class LevelEditorLoadSave : MonoBehaviour
 		{
             for (int i = 1; i < 6; i++)
             {
-                if (ProfileManager.usedChars[i] > -1)            // ako je nešto čekirano, postaviti lvl
+                int lvl;
+                if (ProfileManager.usedChars[i] > -1 && int.TryParse(characterLevels[ProfileManager.usedChars[i]].text, out lvl))            // ako je nešto čekirano, postaviti lvl
                 {
-                    ProfileManager.characters[ProfileManager.usedChars[i]].charLvl = int.Parse(characterLevels[ProfileManager.usedChars[i]].text);                
+                    ProfileManager.characters[ProfileManager.usedChars[i]].charLvl = lvl;                
                 }
             }
             ProfileManager.SaveCharacters();

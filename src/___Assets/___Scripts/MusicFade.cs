@@ -34,7 +34,7 @@ public class MusicFade : MonoBehaviour
 		}
 		else
 		{
-			DestroyMusic();
+			thisAudioSrc.volume = SoundManager.MusicVolume;
 		}
 	}
 

@@ -4041,7 +4041,7 @@ public class GameSceneScript : MonoBehaviour {
             {
                 tmpN *= lotteryModifier;
             }
-            levelAchivements[_resourceID] += _resourceAmount;
+            levelAchivements[_resourceID] += tmpN;
             if (_enemy)
             {
                 enemyPrizeAmount.text = tmpN.ToString();

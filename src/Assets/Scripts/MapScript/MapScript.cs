@@ -459,6 +459,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
         yield return null;
         menuMgr.ShowMenu(mapUI);
 
+        float currentWaitTime = 0;
         for (int i = 0; i < levels.Length; i++)
         {
             if (levels[i].starsNumber > 0)
@@ -477,7 +478,8 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
                             mapEnd.position = tmpPos;
                         }
 
-                        StartCoroutine(EnableLevelDelayed(0, levels[i].enableLevel[j].levelIndex));
+                        StartCoroutine(EnableLevelDelayed(currentWaitTime, levels[i].enableLevel[j].levelIndex));
+                        currentWaitTime += levelActivateTime;
                     }
                 }
                 for (int j = 0; j < levels[i].activateLevel.Length; j++)
@@ -494,7 +496,8 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
                             mapEnd.position = tmpPos;
                         }
 
-                        StartCoroutine(UnlockLevelDelayed(0, levels[i].activateLevel[j].levelIndex));
+                        StartCoroutine(UnlockLevelDelayed(currentWaitTime, levels[i].activateLevel[j].levelIndex));
+                        currentWaitTime += levelActivateTime;
                     }
                 }
             }
@@ -1222,7 +1225,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
     public void UnlockAllLevels()
     {
 
-        for (int i = 0; i < 200; i++)
+        for (int i = 0; i < levels.Length; i++)
         {
             levels[i].isEnabled = true;
             levels[i].isUnlocked = true;

@@ -96,7 +96,7 @@ public class CharacterInfoScript : MonoBehaviour {
 			float perc = (float)enemyCurHealth / (float)enemyMaxHealth;
 			uiEnemyCurHealth.fillAmount = perc;// ussation of the theoretical and current
 			uiEnemyTheoryHealth.fillAmount = perc;
-			uiEnemyHealth.text = health.ToString ();
+			uiEnemyHealth.text = enemyCurHealth.ToString ();
 		}
 	}
 

@@ -35,7 +35,8 @@ public class CharactersMenuScript : MonoBehaviour {
 		// texts set
 		textAP.text = oldAP.ToString()+"/"+oldMaxAP.ToString();
 		textCoin.text = oldCoins.ToString();
-		textTime.text = oldTime.Minutes.ToString()+":"+oldTime.Seconds.ToString();
+		TimeSpan inverted = new TimeSpan(0, 10, 0) - oldTime;
+		textTime.text = String.Format ("{0:D2}:{1:D2}", inverted.Minutes, inverted.Seconds);
 
 		if (oldAP == oldMaxAP) { // visuals for ap
 			timeHolder.alpha = 0;

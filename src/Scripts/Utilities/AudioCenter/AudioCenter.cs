@@ -100,9 +100,9 @@ public class AudioCenter : MonoBehaviour
             if (!canPlay)
             {
                 canPlay = true;
-                while (soundSource[nextSoundSource].priority > sound[index].soundSource.priority)
+                while (soundSource[nextSoundSource].priority <= sound[index].soundSource.priority)
                 {
-                    // If new sound has higher priority (lower priority value), change SoundSource
+                    // If playing sound has equal or higher priority (lower or equal priority value), change SoundSource
                     nextSoundSource++;
                     if (nextSoundSource >= numberOfSoundSources)
                     {
