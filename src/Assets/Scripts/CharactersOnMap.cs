@@ -9,7 +9,7 @@ public class CharactersOnMap : MonoBehaviour
 
 	public void ShowCharacter()
 	{
-		characterInstance = (GameObject) Instantiate(Resources.Load<GameObject>(characterName));
+		characterInstance = Instantiate(Resources.Load<GameObject>(characterName));
 		characterInstance.transform.SetParent(transform, false);
 		characterInstance.transform.localPosition = Vector3.zero;
 	}

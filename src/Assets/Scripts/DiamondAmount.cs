@@ -61,7 +61,7 @@ public class DiamondAmount : MonoBehaviour
     {
         if (_position != null && _particles != null)
         {
-            GameObject individualParticles = Instantiate(_particles) as GameObject;
+            GameObject individualParticles = Instantiate(_particles);
             individualParticles.AddComponent<ParticleSystemAutoDestroy>();
             individualParticles.transform.position = _position.position;
         }

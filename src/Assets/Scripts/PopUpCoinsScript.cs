@@ -35,7 +35,7 @@ public class PopUpCoinsScript : MonoBehaviour {
 			UpdateCoinsText ();
 			AnalyticsManager.Instance.ResourceEvent (GlobalVariables.coinsCost [amount], "Gems", "Purchase", "Coins_Pack"+amount.ToString());
 			AnalyticsManager.Instance.ResourceEvent (GlobalVariables.coinsAmounts [amount], "Coins", "Purchase", "Pack" + amount.ToString());
-			GameObject _go = (GameObject)Instantiate (coinsGainParticles);
+			GameObject _go = Instantiate (coinsGainParticles);
 			_go.AddComponent<ParticleSystemAutoDestroy>();
 			_go.transform.position = coinsGainPlaceHolder.position;
 			AudioCenter.instance.PlaySFX (getCoinsSFX);

@@ -72,7 +72,7 @@ public class PopUpEnergyScript : MonoBehaviour {
 	}
 	void PlaceParticles(GameObject _particle, Transform _place){
 		if (_particle != null && _place != null) {
-			GameObject _obj = (GameObject)Instantiate (_particle);
+			GameObject _obj = Instantiate (_particle);
 			_obj.AddComponent<ParticleSystemAutoDestroy>();
 			_obj.transform.SetParent (_place);
 			_obj.transform.localPosition = Vector3.zero;

@@ -49,7 +49,7 @@ public class PopUpOptions : MonoBehaviour {
 		}
 	}
 	void PlaceParticles(GameObject _particle, Transform _place){
-		GameObject _temp = (GameObject)Instantiate (_particle);
+		GameObject _temp = Instantiate (_particle);
 		_temp.AddComponent<ParticleSystemAutoDestroy>();
 		_temp.transform.SetParent (_place);
 		_temp.transform.localPosition = Vector3.zero;

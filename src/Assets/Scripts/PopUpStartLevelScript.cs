@@ -115,7 +115,7 @@ public class PopUpStartLevelScript : MonoBehaviour {
 		numberOfGoals = (byte)(goalText.Length / 2);
 		tmpUI = new GameObject[numberOfGoals];
 		for (byte i = 0; i < numberOfGoals; i++) {
-			tmpUI[i] = GameObject.Instantiate(premadeGoalHolder) as GameObject;
+			tmpUI[i] = GameObject.Instantiate(premadeGoalHolder);
 			tmpUI[i].transform.SetParent(goalsLayoutGroup, false);
 			tmpUI[i].GetComponent<LevelIntroGoalHolderScript>().Initialise(achivementSprites[(byte.Parse(goalText[2*i]))], goalText[2*i +1]);
 		}
@@ -194,7 +194,7 @@ public class PopUpStartLevelScript : MonoBehaviour {
 		textAvailableEnergy.text = string.Format("{0}/{1}",oldEnergy,ProfileManager.maxAP);
 	}
 	private void MakeParticles(GameObject _particles, Transform _placeholder){
-		GameObject _particle = (GameObject)Instantiate (_particles);
+		GameObject _particle = Instantiate (_particles);
 		_particle.AddComponent<ParticleSystemAutoDestroy> ();
 		_particle.transform.SetParent (_placeholder);
 		_particle.transform.localPosition = Vector3.zero;

@@ -9,7 +9,7 @@ public class LevelEditorChooseBall : MonoBehaviour
 	{
 		for(int i = 0; i < ballTypes.Length; i++)
 		{	
-			GameObject tgo = (GameObject)Instantiate(premadeBall);	// nova tipska kuglica na definisanoj poziciji
+			GameObject tgo = Instantiate(premadeBall);	// nova tipska kuglica na definisanoj poziciji
 			tgo.transform.SetParent(this.transform, false);
 			tgo.GetComponent<LevelEditorBallScript>().InitialiseBall(ballTypes[i]);	// preduslov za funkcionisanje Initialiase ball funkcije je da prvo stigne Awake poziv na odgovarajućoj skripti	
 		}

@@ -26,7 +26,7 @@ public class LevelEditorPrepareGameField : MonoBehaviour {
 			{
 				if(row % 2 != 1 || col % 2 != 1)	// zbog preklapanja strana ćelija
 				{
-					GameObject tgo = (GameObject)Instantiate(premadeCell);	// nova premadeCell na definisanoj poziciji
+					GameObject tgo = Instantiate(premadeCell);	// nova premadeCell na definisanoj poziciji
 					tgo.transform.SetParent(this.transform);
 					tgo.transform.localScale = Vector3.one;
 					Vector2 position = new Vector2((float)(-0.25f*(matrixCol-1)+col/2f)*sideLength, (float)(-1)*(row/2f)*sideLength);

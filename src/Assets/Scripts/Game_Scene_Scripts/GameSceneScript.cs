@@ -281,7 +281,7 @@ public class GameSceneScript : MonoBehaviour {
         
         for (int i = 0; i < sizeOfMainCellPool; i++)
         {
-            mainCellPool[i] = Instantiate(premadeMainCell) as GameObject;
+            mainCellPool[i] = Instantiate(premadeMainCell);
             mainCellPool[i].name = "MainCell" + i.ToString();
             mainCellPool[i].transform.SetParent(gameTableRoot.transform, false);
             mainCellPoolIndex++;
@@ -306,7 +306,7 @@ public class GameSceneScript : MonoBehaviour {
         {
             for (int col = 2; col < matrixCol - 2; col = col + 2)
             {
-                tmpCell = Instantiate(premadeEmptyCell) as GameObject;
+                tmpCell = Instantiate(premadeEmptyCell);
                 tmpCell.name = col.ToString() + "_" + row.ToString();
                 tmpCell.transform.SetParent(gameTableRoot.transform, false);
                 tmpCell.transform.localPosition = positionMatrix[col, row];
@@ -371,7 +371,7 @@ public class GameSceneScript : MonoBehaviour {
         enemyCells = new CellScript[5];
         for (int i = 0; i < 5; i++)
         {
-            tmpCell = Instantiate(premadeMainCell) as GameObject;
+            tmpCell = Instantiate(premadeMainCell);
             tmpCell.name = "EnemyCell" + i.ToString();
             tmpCell.transform.SetParent(gameTableRoot.transform, false);
             tmpCell.transform.position = enemyPosition;
@@ -473,7 +473,7 @@ public class GameSceneScript : MonoBehaviour {
                 if (!txtLevelData[row][col].Equals('0'))
                 {
                     sideCellPoolIndex++;
-                    tmpCell = Instantiate(premadeMainCell) as GameObject;
+                    tmpCell = Instantiate(premadeMainCell);
                     tmpCell.name = "SideCell" + sideCellPoolIndex.ToString();
                     tmpCell.transform.SetParent(gameTableRoot.transform, false);
                     sideCellPool[sideCellPoolIndex] = tmpCell;
@@ -525,7 +525,7 @@ public class GameSceneScript : MonoBehaviour {
                 inactiveCharPos[tmpN] = charObject[tmpN].position + Vector3.zero;
                 activeCharPos[tmpN] = inactiveCharPos[tmpN] + Vector3.back * activeCharOffset;
 
-                tmpCell = Instantiate(premadeMainCell) as GameObject;
+                tmpCell = Instantiate(premadeMainCell);
                 tmpCell.name = "CharacterCell" + tmpN.ToString();
                 tmpCell.transform.SetParent(gameTableRoot.transform, false);
                 tmpCell.transform.position = charPositions[tmpN] - Vector3.forward;
@@ -552,7 +552,7 @@ public class GameSceneScript : MonoBehaviour {
             string[] enemyLevelData = txtLevelData[3 * mainCellRow + matrixRow + 17 + i].Split(',');
             try
             {
-                tmpCell = Instantiate(premadeEnemy) as GameObject;
+                tmpCell = Instantiate(premadeEnemy);
                 tmpCell.name = "Enemy" + i.ToString();
                 tmpCell.transform.SetParent(enemyMapRoot.transform, false);
                 enemies[i] = tmpCell.GetComponent<EnemyScript>();
@@ -631,11 +631,11 @@ public class GameSceneScript : MonoBehaviour {
             goalsID[i] = byte.Parse(tmpLevelInfo[2 * i]);
             goalsQty[i] = byte.Parse(tmpLevelInfo[2 * i + 1]);
             GameObject newGoal;
-            newGoal = Instantiate(premadeGoalHolder) as GameObject;
+            newGoal = Instantiate(premadeGoalHolder);
             newGoal.transform.SetParent(goalsListUI.transform, false);
             goalHolders[i] = newGoal.GetComponent<GoalHolderScript>();
             goalHolders[i].Initialise(achivmentPictures[goalsID[i]], tmpLevelInfo[2 * i + 1]);
-            newGoal = Instantiate(premadeIntroGoalHolder) as GameObject;
+            newGoal = Instantiate(premadeIntroGoalHolder);
             newGoal.transform.SetParent(introHorizontalPlacer.transform, false);
             newGoal.GetComponent<LevelIntroGoalHolderScript>().Initialise(achivmentPictures[goalsID[i]], tmpLevelInfo[2 * i + 1]);
         }
@@ -4017,7 +4017,7 @@ public class GameSceneScript : MonoBehaviour {
 
     public void GenerateParticles(Vector3 _position, GameObject _particles)
     {
-        GameObject newParticleSystem = Instantiate(_particles) as GameObject;
+        GameObject newParticleSystem = Instantiate(_particles);
         newParticleSystem.AddComponent<ParticleSystemAutoDestroy>();
         newParticleSystem.transform.position = _position;
     }

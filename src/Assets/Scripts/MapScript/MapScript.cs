@@ -214,7 +214,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
 
         for (int i = 0; i < numberOfObjectsInPool; i++)
         {
-            GameObject tmpGraph = (GameObject)Instantiate(levelPrefab);
+            GameObject tmpGraph = Instantiate(levelPrefab);
             tmpGraph.transform.SetParent(levelPrefab.transform.parent, false);
             levelPool[i] = tmpGraph.GetComponent<LevelGraphicScript>();
             levelPool[i].TransferParameters(this, levelStyles);

@@ -46,7 +46,7 @@ public class MapUIScript : MonoBehaviour
 				if (oldAP < ProfileManager.curAP)
 				{
 					//energy gain
-					GameObject tmpParticles = (GameObject)Instantiate(energyGainParticles);
+					GameObject tmpParticles = Instantiate(energyGainParticles);
 					tmpParticles.AddComponent<ParticleSystemAutoDestroy>();
 					tmpParticles.transform.position = energyGainHolder.position;
 				}
