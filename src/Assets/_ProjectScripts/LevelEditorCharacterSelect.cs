@@ -18,7 +18,7 @@ public class LevelEditorCharacterSelect : MonoBehaviour
                 characterLevels[curChar].text = ProfileManager.characters[curChar].charLvl.ToString();   
             }
         }
-        for (int c = 0; c < 15; c++)
+        for (int c = 0; c < ProfileManager.numberOfChars; c++)
         {
             Debug.Log(ProfileManager.characters[c].charLvl);
         }

@@ -1239,7 +1239,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
 
     public void UnlockRandomChar()
     {
-        ProfileManager.characters[Random.Range(0, 15)].charUnlocked = true;
+        ProfileManager.characters[Random.Range(0, ProfileManager.numberOfChars)].charUnlocked = true;
     }
 
     public void AddMoreCoins()
@@ -1266,7 +1266,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
     public void ResetAllChars()
     {
 
-        for (int i = 0; i <= 14; i++)
+        for (int i = 0; i < ProfileManager.numberOfChars; i++)
         {
             ProfileManager.characters[i].charUnlocked = false;
             ProfileManager.characters[i].charLvl = 1;

@@ -35,7 +35,7 @@ public class CharactersMenuScript : MonoBehaviour {
 		// texts set
 		textAP.text = oldAP.ToString()+"/"+oldMaxAP.ToString();
 		textCoin.text = oldCoins.ToString();
-		TimeSpan inverted = new TimeSpan(0, 10, 0) - oldTime;
+		TimeSpan inverted = ProfileManager.intervalForAP - oldTime;
 		textTime.text = String.Format ("{0:D2}:{1:D2}", inverted.Minutes, inverted.Seconds);
 
 		if (oldAP == oldMaxAP) { // visuals for ap
@@ -65,7 +65,7 @@ public class CharactersMenuScript : MonoBehaviour {
 			} else {
 				if (oldTime != ProfileManager.counterAP) {
 					oldTime = ProfileManager.counterAP;
-					TimeSpan inverted = new TimeSpan(0, 10, 0) - oldTime;
+					TimeSpan inverted = ProfileManager.intervalForAP - oldTime;
 					textTime.text = String.Format ("{0:D2}:{1:D2}", inverted.Minutes, inverted.Seconds);
 					timeHolder.alpha = 1;
 				}

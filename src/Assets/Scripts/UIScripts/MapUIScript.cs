@@ -66,7 +66,7 @@ public class MapUIScript : MonoBehaviour
 				if (oldTime != ProfileManager.counterAP)
 				{
 					oldTime = ProfileManager.counterAP;
-					tmpTime = TimeSpan.FromMinutes(10) - oldTime;
+					tmpTime = ProfileManager.intervalForAP - oldTime;
 					textTime.text = string.Format("{0:D2}:{1:D2}", tmpTime.Minutes, tmpTime.Seconds);
 					timeHolder.alpha = 1.0f;
 				}
