@@ -78,8 +78,8 @@ public class GameSceneScript : MonoBehaviour {
     GamePlayPhase oldGamePlayPhase;
     byte cellsMoving;
     public MovingCells[] cellsThatMove;
-    int lineIndex;
-    int charIndex;
+    int volcanoIndex;
+    int targetIndex;
     int tmpRow;
     int tmpCol;
     int tmpInt;
@@ -1987,11 +1987,11 @@ public class GameSceneScript : MonoBehaviour {
         {
             float tmpLinkWidth = 0.3f * chainBonus;
             chainLink.SetVertexCount(chainIndex * 3);
-            for (int temporary = 0; temporary < chainIndex; temporary++)
+            for (int i = 0; i < chainIndex; i++)
             {
-                chainLink.SetPosition(3 * temporary, Vector3.Lerp(positionMatrix[chainCells[temporary].x, chainCells[temporary].y], positionMatrix[chainCells[temporary + 1].x, chainCells[temporary + 1].y], 0.1f));
-                chainLink.SetPosition(3 * temporary + 1, Vector3.Lerp(positionMatrix[chainCells[temporary].x, chainCells[temporary].y], positionMatrix[chainCells[temporary + 1].x, chainCells[temporary + 1].y], 0.9f));
-                chainLink.SetPosition(3 * temporary + 2, positionMatrix[chainCells[temporary + 1].x, chainCells[temporary + 1].y]);
+                chainLink.SetPosition(3 * i, Vector3.Lerp(positionMatrix[chainCells[i].x, chainCells[i].y], positionMatrix[chainCells[i + 1].x, chainCells[i + 1].y], 0.1f));
+                chainLink.SetPosition(3 * i + 1, Vector3.Lerp(positionMatrix[chainCells[i].x, chainCells[i].y], positionMatrix[chainCells[i + 1].x, chainCells[i + 1].y], 0.9f));
+                chainLink.SetPosition(3 * i + 2, positionMatrix[chainCells[i + 1].x, chainCells[i + 1].y]);
             }
             chainLink.SetWidth(tmpLinkWidth, tmpLinkWidth);
             chainLinkMaterial.mainTextureScale = new Vector2(chainIndex * 3 - 1, 0.125f);
@@ -2692,19 +2692,19 @@ public class GameSceneScript : MonoBehaviour {
         if (firstTimeInPhase)
         {
             firstTimeInPhase = false;
-            lineIndex = 0;
+            volcanoIndex = 0;
         }
-        if (existingVolcanoCounter > 0 && lineIndex < existingVolcanoCounter)
+        if (existingVolcanoCounter > 0 && volcanoIndex < existingVolcanoCounter)
         {
             if (passCounters)
             {
-                if (gameMatrix[existingVolcano[lineIndex].x, existingVolcano[lineIndex].y].volcanoStunned == 0)
+                if (gameMatrix[existingVolcano[volcanoIndex].x, existingVolcano[volcanoIndex].y].volcanoStunned == 0)
                 {
                     existingRegularCellsCounter = 0;
                     for (int i = 0; i < 8; i++)
                     {
-                        int temporaryX = existingVolcano[lineIndex].x + 2 * areaBombX[i];
-                        int temporaryY = existingVolcano[lineIndex].y + 2 * areaBombY[i];
+                        int temporaryX = existingVolcano[volcanoIndex].x + 2 * areaBombX[i];
+                        int temporaryY = existingVolcano[volcanoIndex].y + 2 * areaBombY[i];
                         if (temporaryY > -1 && temporaryY < matrixRow - 1 && temporaryX > 1 && temporaryX < matrixCol - 1)
                         {
                             if (gameMatrix[temporaryX, temporaryY] == null || gameMatrix[temporaryX, temporaryY].isChangeable)
@@ -2717,25 +2717,25 @@ public class GameSceneScript : MonoBehaviour {
 
                     if (existingRegularCellsCounter > 0)
                     {
-                        charIndex = UnityEngine.Random.Range(0, existingRegularCellsCounter);
-                        counters[0] = new EventPlanner(existingRegularCells[charIndex].x, existingRegularCells[charIndex].y, volcanoAttackDelay, lineIndex);
+                        targetIndex = UnityEngine.Random.Range(0, existingRegularCellsCounter);
+                        counters[0] = new EventPlanner(existingRegularCells[targetIndex].x, existingRegularCells[targetIndex].y, volcanoAttackDelay, volcanoIndex);
                         passCounters = false;
                         AudioCenter.instance.PlaySFX(12);
                     }
                     else
                     {
-                        lineIndex++;
+                        volcanoIndex++;
                     }
                 }
                 else
                 {
-                    gameMatrix[existingVolcano[lineIndex].x, existingVolcano[lineIndex].y].volcanoStunned--;
-                    if (gameMatrix[existingVolcano[lineIndex].x, existingVolcano[lineIndex].y].volcanoStunned == 0)
+                    gameMatrix[existingVolcano[volcanoIndex].x, existingVolcano[volcanoIndex].y].volcanoStunned--;
+                    if (gameMatrix[existingVolcano[volcanoIndex].x, existingVolcano[volcanoIndex].y].volcanoStunned == 0)
                     {
-                        gameMatrix[existingVolcano[lineIndex].x, existingVolcano[lineIndex].y].StunVolcano(false);
+                        gameMatrix[existingVolcano[volcanoIndex].x, existingVolcano[volcanoIndex].y].StunVolcano(false);
                         AudioCenter.instance.PlaySFX(14);
                     }
-                    lineIndex++;
+                    volcanoIndex++;
                 }
             }
             if (counters[0].counter != 0)
@@ -2747,15 +2747,15 @@ public class GameSceneScript : MonoBehaviour {
                 }
                 if (counters[0].counter == 0)
                 {
-                    gameMatrix[existingVolcano[lineIndex].x, existingVolcano[lineIndex].y].FlingDesease(true);
-                    flyingBalls[0] = new FlyingStuff(counters[0].x, counters[0].y, gameMatrix[existingVolcano[lineIndex].x, existingVolcano[lineIndex].y].layer2Sprite.transform.position);
+                    gameMatrix[existingVolcano[volcanoIndex].x, existingVolcano[volcanoIndex].y].FlingDesease(true);
+                    flyingBalls[0] = new FlyingStuff(counters[0].x, counters[0].y, gameMatrix[existingVolcano[volcanoIndex].x, existingVolcano[volcanoIndex].y].layer2Sprite.transform.position);
                     flyingBalls[0].AddPoint(emptyCellMatrix[counters[0].x, counters[0].y].bombMarker.transform.position, volcanoAttackFlight);
                     AudioCenter.instance.PlaySFX(7);
                 }
             }
             if (!flyingBalls[0].isFinished)
             {
-                gameMatrix[existingVolcano[lineIndex].x, existingVolcano[lineIndex].y].layer2Sprite.transform.position = flyingBalls[0].ContinueAlongPath(dT);
+                gameMatrix[existingVolcano[volcanoIndex].x, existingVolcano[volcanoIndex].y].layer2Sprite.transform.position = flyingBalls[0].ContinueAlongPath(dT);
                 if (flyingBalls[0].isFinished)
                 {
                     if (gameMatrix[counters[0].x, counters[0].y] == null)
@@ -2768,8 +2768,8 @@ public class GameSceneScript : MonoBehaviour {
                     }
                     gameMatrix[counters[0].x, counters[0].y].ChangeToDesease(counters[0].x, counters[0].y);
                     emptyCellMatrix[counters[0].x, counters[0].y].CorruptSpawn();
-                    gameMatrix[existingVolcano[lineIndex].x, existingVolcano[lineIndex].y].FlingDesease(false);
-                    lineIndex++;
+                    gameMatrix[existingVolcano[volcanoIndex].x, existingVolcano[volcanoIndex].y].FlingDesease(false);
+                    volcanoIndex++;
                     passCounters = true;
                 }
             }

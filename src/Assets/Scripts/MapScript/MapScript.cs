@@ -1152,10 +1152,10 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
             tempSprite = charRenders[i].sprite;
             if (tempSprite != null)
             {
-                SpriteInfo test = atlasSprites.Find(sp => sp.name == tempSprite.name);
-                if (test != null)
+                SpriteInfo atlasSprite = atlasSprites.Find(sp => sp.name == tempSprite.name);
+                if (atlasSprite != null)
                 {
-                    charRenders[i].sprite = test.newSprite;
+                    charRenders[i].sprite = atlasSprite.newSprite;
                 }
             }
         }

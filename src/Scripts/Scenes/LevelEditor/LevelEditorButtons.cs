@@ -35,20 +35,20 @@ public class LevelEditorButtons : MonoBehaviour
 	//-----------------------------------NUMBERS
 	public void PlusButton(Text tekst)
 	{
-		int buh = int.Parse (tekst.text);
-		buh++;
-		tekst.text = buh.ToString ();
+		int number = int.Parse (tekst.text);
+		number++;
+		tekst.text = number.ToString ();
 	}
 
 	public void MinusButton(Text tekst)
 	{
-		int buh = int.Parse (tekst.text);
-		buh--;
-		if (buh < 0)
+		int number = int.Parse (tekst.text);
+		number--;
+		if (number < 0)
 		{
-			buh = 0;
+			number = 0;
 		}
-		tekst.text = buh.ToString ();
+		tekst.text = number.ToString ();
 	}
 
 	public void ToggleChange(Button dugme)
