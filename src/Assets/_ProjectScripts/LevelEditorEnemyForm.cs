@@ -242,8 +242,6 @@ public class LevelEditorEnemyForm :  MonoBehaviour , IPointerEnterHandler , IPoi
 	
 	public string ReturnInfo()
 	{
-		string text = string.Empty;
-		text = string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", enemyID, enemyEnergy, enemyTurns, enemyStrength, enemyNumber, enemyImune, enemyXtra1, enemyXtra2);
-		return text;
+		return string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", enemyID, enemyEnergy, enemyTurns, enemyStrength, enemyNumber, enemyImune, enemyXtra1, enemyXtra2);
 	}
 }

@@ -29,7 +29,7 @@ public class LevelEditorPrepareGameField : MonoBehaviour {
 					GameObject tgo = Instantiate(premadeCell);	// nova premadeCell na definisanoj poziciji
 					tgo.transform.SetParent(this.transform);
 					tgo.transform.localScale = Vector3.one;
-					Vector2 position = new Vector2((float)(-0.25f*(matrixCol-1)+col/2f)*sideLength, (float)(-1)*(row/2f)*sideLength);
+					Vector2 position = new Vector2((-0.25f*(matrixCol-1)+col/2f)*sideLength, (float)(-1)*(row/2f)*sideLength);
 					RectTransform curTransform = tgo.GetComponent<RectTransform>();		// simplification of coding
 					curTransform.sizeDelta = Vector2.zero;								// because it is parented (unit measurement)
 					curTransform.anchoredPosition = Vector2.zero;
@@ -47,7 +47,7 @@ public class LevelEditorPrepareGameField : MonoBehaviour {
 					}
 					else	// field between cells - whole number divided by two
 					{
-						curTransform.sizeDelta = new Vector2(sideLength, (float) sideLength/4);		// corrected
+						curTransform.sizeDelta = new Vector2(sideLength, sideLength/4);		// corrected
 						cellScripts[col, row].typeOfCell = LevelEditorCellScript.Cell.SIDE;
 						if(row%2 == 0 && col%2 == 1)	//	stranica između dve ćelije u istom redu
 							curTransform.Rotate(0,0,-90);

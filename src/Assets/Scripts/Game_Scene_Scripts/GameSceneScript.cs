@@ -912,7 +912,7 @@ public class GameSceneScript : MonoBehaviour {
                         int temporaryY = row + 2 * areaBombY[i];
                         if (temporaryY > -1 && temporaryY < matrixRow - 1 && temporaryX > 1 && temporaryX < matrixCol - 1)
                         {
-                            emptyCellMatrix[temporaryX, temporaryY].playFieldAround = emptyCellMatrix[temporaryX, temporaryY].playFieldAround + (1 << (i & 31));
+                            emptyCellMatrix[temporaryX, temporaryY].playFieldAround = emptyCellMatrix[temporaryX, temporaryY].playFieldAround + (1 << i);
                         }
                     }
                 }

@@ -233,28 +233,28 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
 
         if (GameObject.Find("GlobalVariables") == null)
         {
-            GameObject tmpObj = Instantiate(Resources.Load("GlobalVariables") as GameObject);
+            Instantiate(Resources.Load("GlobalVariables") as GameObject);
         }
         if (GameObject.Find("ProfileManager") == null)
         {
-            GameObject tmpObj = Instantiate(Resources.Load("ProfileManager") as GameObject);
+            Instantiate(Resources.Load("ProfileManager") as GameObject);
         }
         if (GameObject.Find("QuitManager") == null)
         {
-            GameObject tmpObj = Instantiate(Resources.Load("QuitManager") as GameObject);
+            Instantiate(Resources.Load("QuitManager") as GameObject);
         }
         if (GameObject.Find("SoundManager") == null)
         {
-            GameObject tmpObj = Instantiate(Resources.Load("SoundManager") as GameObject);
+            Instantiate(Resources.Load("SoundManager") as GameObject);
         }
         if (GameObject.Find("LanguageManager") == null)
         {
-            GameObject tmpObj = Instantiate(Resources.Load("LanguageManager") as GameObject);
+            Instantiate(Resources.Load("LanguageManager") as GameObject);
         }
 
         if (GameObject.Find("ZenvirixCMS") == null)
         {
-            GameObject tmpObj = Instantiate(Resources.Load("ZenvirixCMS") as GameObject);
+            Instantiate(Resources.Load("ZenvirixCMS") as GameObject);
         }
 
         ChangeAllTexts();
@@ -425,7 +425,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
 
         if (PreviewLabs.PlayerPrefs.GetInt("FirstTime", 1) == 1)
         {
-            PreviewLabs.PlayerPrefs.SetInt("FirstTime", (int)0);
+            PreviewLabs.PlayerPrefs.SetInt("FirstTime", 0);
             ProfileManager.SaveAtEndOfFrame();
             StartCoroutine(FirstTime());
         }
@@ -468,7 +468,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
                 {
                     if (levels[i].enableLevel[j].isEnabled == false)
                     {
-                        PreviewLabs.PlayerPrefs.SetInt(levels[i].enableLevel[j].levelID, (int)1);
+                        PreviewLabs.PlayerPrefs.SetInt(levels[i].enableLevel[j].levelID, 1);
                         ProfileManager.SaveAtEndOfFrame();
                         Vector3 tmpPos = new Vector3();
                         tmpPos = mapEnd.position;
@@ -486,7 +486,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
                 {
                     if (levels[i].activateLevel[j].isUnlocked == false)
                     {
-                        PreviewLabs.PlayerPrefs.SetInt(levels[i].activateLevel[j].levelID, (int)2);
+                        PreviewLabs.PlayerPrefs.SetInt(levels[i].activateLevel[j].levelID, 2);
                         ProfileManager.SaveAtEndOfFrame();
                         Vector3 tmpPos = new Vector3();
                         tmpPos = mapEnd.position;
@@ -771,7 +771,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
 
                 for (int i = 0; i < levels[index].enableLevel.Length; i++)
                 {
-                    PreviewLabs.PlayerPrefs.SetInt(levels[index].enableLevel[i].levelID, (int)1);
+                    PreviewLabs.PlayerPrefs.SetInt(levels[index].enableLevel[i].levelID, 1);
                     ProfileManager.SaveAtEndOfFrame();
                     tmpPos = new Vector3();
                     tmpPos = mapEnd.position;
@@ -791,7 +791,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
                         ProfileManager.allowCharacterGrow = true;
                     }
 
-                    PreviewLabs.PlayerPrefs.SetInt(levels[index].activateLevel[i].levelID, (int)2);
+                    PreviewLabs.PlayerPrefs.SetInt(levels[index].activateLevel[i].levelID, 2);
                     ProfileManager.SaveAtEndOfFrame();
                     tmpPos = new Vector3();
                     tmpPos = mapEnd.position;
@@ -810,7 +810,7 @@ public class MapScript : MonoBehaviour, IEndDragHandler, IBeginDragHandler, IDra
                 {
 
                     tmpLevelScript = levels[index].enableBonusForLevel[i];
-                    PreviewLabs.PlayerPrefs.SetInt(tmpLevelScript.levelID, (int)(4 + tmpLevelScript.starsNumber));
+                    PreviewLabs.PlayerPrefs.SetInt(tmpLevelScript.levelID, 4 + tmpLevelScript.starsNumber);
                     ProfileManager.SaveAtEndOfFrame();
                     tmpLevelScript.isEnabled = true;
                     tmpLevelScript.isUnlocked = true;

@@ -163,8 +163,8 @@ public class EmptyCellScript : MonoBehaviour {
 	//switch to appropriate sprite depending on the neighbouring cells
 	public void UpdateField(){
 		playFieldHolder.enabled = !isEnvironment;
-		playFieldHolder.sprite = playFieldSprites [chooseSprite [(int)playFieldAround]];
-		playFieldHolder.transform.Rotate (0, 0, 90 * (chooseAngle [(int)playFieldAround]));
+		playFieldHolder.sprite = playFieldSprites [chooseSprite [playFieldAround]];
+		playFieldHolder.transform.Rotate (0, 0, 90 * (chooseAngle [playFieldAround]));
 
 		playFieldHolder.color = checkerColor [((curCol + curRow) / 2) % checkerColor.Length];
 	}
