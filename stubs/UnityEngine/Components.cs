@@ -17,7 +17,7 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		[EngineState] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		[NonSerialized] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		/// <summary>Clip events by what starts the clip: "Param=true", "Param=false", a trigger's name, or "" for the
 		/// entry state (fires when the object becomes active).</summary>
 		public Dictionary<string, List<ClipEvent>> clipEvents = new Dictionary<string, List<ClipEvent>>();
@@ -57,10 +57,7 @@ namespace UnityEngine
 			List<ClipEvent> list;
 			if (!clipEvents.TryGetValue(key, out list)) return;
 			foreach (ClipEvent e in list)
-			{
-				ClipEvent ev = e;
-				Engine.Schedule(this, ev.delay, () => { if (isActiveAndEnabled) gameObject.SendMessage(ev.method, ev.argument); }, "param:" + parameter);
-			}
+				Engine.Schedule(this, e.delay, () => { if (isActiveAndEnabled) gameObject.SendMessage(e.method, e.argument); }, "param:" + parameter);
 		}
 
 		internal override void OnEngineEnable() { if (enabled) Fire("", ""); }
@@ -79,8 +76,8 @@ namespace UnityEngine
 		public bool playAutomatically = true;
 		public Dictionary<string, float> clipLengths = new Dictionary<string, float>();
 		public Dictionary<string, List<ClipEvent>> clipEvents = new Dictionary<string, List<ClipEvent>>();
-		[EngineState] string playing;
-		[EngineState] double endsAt;
+		[NonSerialized] string playing;
+		[NonSerialized] double endsAt;
 
 		public void AddClip(string name, float length, bool isDefault = false)
 		{
@@ -107,10 +104,7 @@ namespace UnityEngine
 			List<ClipEvent> list;
 			if (clipEvents.TryGetValue(name, out list))
 				foreach (ClipEvent e in list)
-				{
-					ClipEvent ev = e;
-					Engine.Schedule(this, ev.delay, () => { if (isActiveAndEnabled && playing == name) gameObject.SendMessage(ev.method, ev.argument); }, "clip");
-				}
+					Engine.Schedule(this, e.delay, () => { if (isActiveAndEnabled && playing == name) gameObject.SendMessage(e.method, e.argument); }, "clip");
 			return true;
 		}
 		public void Stop() { playing = null; Engine.CancelScheduled(this, "clip"); }
@@ -128,8 +122,8 @@ namespace UnityEngine
 		public float duration = 1;
 		public bool loop;
 		public bool playOnAwake = true;
-		[EngineState] double aliveUntil = -1;
-		[EngineState] bool playingValue;
+		[NonSerialized] double aliveUntil = -1;
+		[NonSerialized] bool playingValue;
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
@@ -162,8 +156,8 @@ namespace UnityEngine
 		public float volume = 1, pitch = 1, panStereo;
 		public bool mute, loop, playOnAwake = true, ignoreListenerVolume;
 		public int priority = 128;
-		[EngineState] double endsAt = -1;
-		[EngineState] bool playingValue;
+		[NonSerialized] double endsAt = -1;
+		[NonSerialized] bool playingValue;
 
 		public bool isPlaying { get { return playingValue && clip != null && (loop || Engine.unscaledTime < endsAt); } }
 		public void Play()
@@ -246,7 +240,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		[EngineState] Material instance;
+		[NonSerialized] Material instance;
 		public Material sharedMaterial;
 		public Material material
 		{

@@ -425,7 +425,7 @@ namespace UnityEngine
 			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo fi in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (fi.IsDefined(typeof(EngineStateAttribute), false) || fi.IsDefined(typeof(NonSerializedAttribute), false) || fi.IsInitOnly) continue;
+					if (fi.IsDefined(typeof(NonSerializedAttribute), false) || fi.IsInitOnly) continue;
 					bool engineType = t.Assembly == typeof(Object).Assembly;
 					if (engineType || fi.IsPublic || fi.IsDefined(typeof(SerializeField), false)) list.Add(fi);
 				}

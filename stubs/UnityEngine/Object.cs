@@ -16,15 +16,13 @@ namespace UnityEngine
 		public Type type;
 		public RequireComponent(Type type) { this.type = type; }
 	}
-	/// <summary>Marks a stand-in field that Instantiate does not copy (engine bookkeeping).</summary>
-	[AttributeUsage(AttributeTargets.Field)] internal class EngineStateAttribute : Attribute { }
 
 	public class Object
 	{
-		[EngineState] internal bool destroyed;
-		[EngineState] internal string objectName = "";
-		[EngineState] static int nextId;
-		[EngineState] internal int id = ++nextId;
+		[NonSerialized] internal bool destroyed;
+		[NonSerialized] internal string objectName = "";
+		[NonSerialized] static int nextId;
+		[NonSerialized] internal int id = ++nextId;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -62,10 +60,10 @@ namespace UnityEngine
 
 	public sealed class GameObject : Object
 	{
-		[EngineState] internal readonly List<Component> components = new List<Component>();
-		[EngineState] internal bool activeSelfValue = true;
-		[EngineState] internal bool keepOnLoad;
-		[EngineState] internal bool isPrefab;
+		[NonSerialized] internal readonly List<Component> components = new List<Component>();
+		[NonSerialized] internal bool activeSelfValue = true;
+		[NonSerialized] internal bool keepOnLoad;
+		[NonSerialized] internal bool isPrefab;
 		public string tag = "Untagged";
 		public int layer;
 
@@ -164,7 +162,7 @@ namespace UnityEngine
 
 	public class Component : Object
 	{
-		[EngineState] internal GameObject go;
+		[NonSerialized] internal GameObject go;
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go == null ? null : go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
@@ -212,7 +210,7 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		[EngineState] internal bool awoken, started, onEnableCalled;
+		[NonSerialized] internal bool awoken, started, onEnableCalled;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName, object value)

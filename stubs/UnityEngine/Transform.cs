@@ -9,8 +9,8 @@ namespace UnityEngine
 {
 	public class Transform : Component, IEnumerable
 	{
-		[EngineState] internal Transform parentInternal;
-		[EngineState] internal List<Transform> children = new List<Transform>();
+		[NonSerialized] internal Transform parentInternal;
+		[NonSerialized] internal List<Transform> children = new List<Transform>();
 		internal Vector3 localPos;
 		internal Vector3 localScaleValue = Vector3.one;
 		internal Quaternion localRot = Quaternion.identity;
@@ -26,7 +26,7 @@ namespace UnityEngine
 			foreach (Transform c in t.children) c.parentInternal = t;
 			old = true;
 		}
-		[EngineState] internal bool old;
+		[NonSerialized] internal bool old;
 
 		public Transform parent { get { return parentInternal; } set { SetParent(value, true); } }
 		public Transform root { get { Transform t = this; while (t.parentInternal != null) t = t.parentInternal; return t; } }
